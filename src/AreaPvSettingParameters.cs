@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using System.Windows;
-using Additional_Code;
 using System.Windows.Forms;
 using PridaLor;
 

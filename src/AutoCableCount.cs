@@ -5,7 +5,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using System.Windows;
-using Additional_Code;
 using Autodesk.Revit.Attributes;
 using OfficeOpenXml;
 using System.IO;

@@ -4,7 +4,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using System.Windows.Forms;
 using System.Windows;
-using Additional_Code;
 using Autodesk.Revit.ApplicationServices;
 
 

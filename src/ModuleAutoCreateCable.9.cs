@@ -4,12 +4,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using EPPlus400.ExcelPackage;
-using dog_net_windows.Excel;
 using System.Windows;
-using dog_net_windows.Equip;
-using EPPlus400.DataValidation.Contracts;
-using dog_net_windows.Wire;
 namespace PridaLor
 {
     internal partial class ModuleAutoCreateCable : IExternalCommand

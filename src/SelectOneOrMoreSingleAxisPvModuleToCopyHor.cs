@@ -7,9 +7,6 @@ using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
-using dog_net_windows;
-using DogToExcel;
-using DataOperate;
 using Autodesk.Revit.DB.Architecture;
 using AddRecoder;
 #endregion

@@ -44,7 +44,7 @@ namespace PridaLor
         /// This assembly is loaded while the field initializers run, before OnStartup. If the file
         /// is missing, constructing the application throws, and none of the ribbon code runs.
         /// </summary>
-        Assembly assmb2 = Assembly.LoadFrom(@"C:\Program Files\LorlazaPlatform\EPPlus.dll");
+        Assembly assmb2 = Assembly.LoadFrom(@"C:/Program Files/LorlazaPlatform/EPPlus.dll");
         
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace PridaLor
         {
             // Deletes the add-in manifest every time Revit closes. File.Delete does not throw when
             // the file is already absent.
-            File.Delete("C:\\ProgramData\\Autodesk\\Revit\\Addins\\2018\\光伏发电.addin");
+            File.Delete("C:/ProgramData/Autodesk/Revit/Addins/2018/光伏发电.addin");
 
             return Result.Succeeded;
         }
