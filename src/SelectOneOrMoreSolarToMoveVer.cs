@@ -57,7 +57,7 @@ namespace PridaLor
 
 
             //获得当前视图。
-            View activeview = doc.ActiveView;
+            Autodesk.Revit.DB.View activeview = doc.ActiveView;
 
             //选择对
             IList<Reference> selecteddirectshap = selection.PickObjects(ObjectType.Element);
@@ -275,7 +275,7 @@ namespace PridaLor
         /// DrawDirectShap relies on this order to split the quad into two triangles along the
         /// corner0 to corner2 diagonal.
         /// </summary>
-        private List<XYZ> GetPointXyzs(XYZ xYZ, Document document, View view3D, double Length, double Higth, double angle)
+        private List<XYZ> GetPointXyzs(XYZ xYZ, Document document, Autodesk.Revit.DB.View view3D, double Length, double Higth, double angle)
         {
             // The angle is taken in degrees, so 30 becomes about 0.5236 radians.
             double angle1 = angle * Math.PI / 180.0;

@@ -29,8 +29,8 @@ namespace PridaLor
             List<TopographySurface> topographySurfaces = new List<TopographySurface>();
             foreach (TopographySurface e in topGraHps)
             {
-                string name = e.LookupParameter("名称").AsString();
-                if (name != null && name.Contains("地形"))
+                string topoName = e.LookupParameter("名称").AsString();
+                if (topoName != null && topoName.Contains("地形"))
                 { 
                     topographySurfaces.Add(e);
                 }
