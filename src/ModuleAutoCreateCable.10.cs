@@ -521,7 +521,7 @@ namespace PridaLor
             }
             // The template is opened from a fixed path on every call and later saved under a new
             // name and closed, so the template file is not overwritten.
-            Document templateInstanceDocument = Revit_Doc.Application.OpenDocumentFile("C:\\Program Files\\LorlazaPlatform\\资源文件夹\\LorlazaBuliding\\CableConvert.rfa");
+            Document templateInstanceDocument = Revit_Doc.Application.OpenDocumentFile("C:/Program Files/LorlazaPlatform/资源文件夹/LorlazaBuliding/CableConvert.rfa");
             string rfaFile = rfaname + ".rfa";
             //ReferencePoint
             ReferencePointArray aRefPtArray = new ReferencePointArray();
@@ -535,7 +535,7 @@ namespace PridaLor
                 Transaction createSplineLine = new Transaction(templateInstanceDocument, "SetReferncePointParameter");
                 createSplineLine.Start();
                 //获取rfa中应设置的参照面点位
-                for (int i = 0; i < NewXyz.Count - 2; i++)
+                for (int i = 0; i < NewXyz.Count; i++)
                 {
                     if (i != 0)
                     {
