@@ -1,20 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.IO.Ports;
-using System.Windows.Forms;
 
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
-using Autodesk.Revit.DB.Architecture;
-using winform = System.Windows.Forms;
-using Autodesk.Revit.Exceptions;
 
-using OfficeOpenXml;
-using System.Xml.Linq;
-using System.Xml.Serialization;
 
 
 namespace PridaLor

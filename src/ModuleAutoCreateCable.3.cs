@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Form = System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 

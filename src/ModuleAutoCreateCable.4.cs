@@ -1,14 +1,7 @@
  using System;
 using System.Collections.Generic;
-using System.Windows;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
-using WinForms = System.Windows.Forms;
-using Autodesk.Revit.DB.Structure;
-using System.Windows.Controls.Primitives;
-using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace PridaLor
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.Attributes;
 namespace PridaLor
 {
     #region Revit外部命令——自动生成电缆走线

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 namespace PridaLor
 {

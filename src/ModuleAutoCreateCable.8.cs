@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.Attributes;
-using System.Windows.Forms;
-using System.Xml.Linq;
-using System.Windows;
-using Microsoft.VisualBasic;
  
 namespace PridaLor
 {

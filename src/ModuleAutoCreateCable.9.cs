@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using System.Windows;
 namespace PridaLor
 {
     internal partial class ModuleAutoCreateCable : IExternalCommand
