@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace PridaLor.Tests
+{
+    /// <summary>自动电缆 on models/cables.xml: inverter N13 (id 10) at the origin, eight boxes of N13, ground z = 0.005 x.</summary>
+    public class ModuleAutoCreateCableTests
+    {
+        /// <summary>Runs the command with the inverter picked; the cables left in the saved model, by family name.</summary>
+        static Dictionary<string, FamilyInstance> Run(out Document doc)
+        {
+            string model = RevitRun.Model("cables.xml");
+            Assert.Equal(Result.Succeeded, RevitRun.Execute(new ModuleAutoCreateCable(), model, "10\n", out doc));
+            doc = RevitRun.Open(model);
+            return new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Symbol.FamilyName.StartsWith("Cable_")).ToDictionary(i => i.Symbol.FamilyName);
+        }
+
+        static Curve Curve(FamilyInstance cable) =>
+            ((GeometryInstance)cable.get_Geometry(new Options()).First()).GetInstanceGeometry().OfType<Curve>().Single();
+
+        [Fact]
+        public void EveryBoxOfThePickedInverterGetsACableFromItsCablePointToTheInverters()
+        {
+            Document doc;
+            var cables = Run(out doc);
+            List<XYZ> boxPoints = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Where(i => i.Name == "一级汇流箱" && i.LookupParameter("编号").AsString().StartsWith("13"))
+                .Select(i => ((LocationPoint)i.Location).Point + new XYZ(0, 0, 6)).ToList();
+            Assert.Equal(8, boxPoints.Count);
+            Assert.Equal(8, cables.Count);
+            foreach (FamilyInstance cable in cables.Values)
+            {
+                Curve curve = Curve(cable);
+                Assert.Single(boxPoints, p => p.IsAlmostEqualTo(curve.GetEndPoint(0)));
+                boxPoints.RemoveAll(p => p.IsAlmostEqualTo(curve.GetEndPoint(0)));
+                Assert.True(curve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(0, 0, 0.5)), cable.Symbol.FamilyName + " ends at " + curve.GetEndPoint(1));
+                Assert.Equal(curve.Length * 0.3048, double.Parse(cable.LookupParameter("最大电缆长度").AsString(), CultureInfo.InvariantCulture), 6);
+            }
+            Assert.False(Directory.Exists("D:/cables"));
+        }
+
+        [Fact]
+        public void CablesAreNamedByQuadrantAndRowAndLieCableDepthBelowTheGround()
+        {
+            Document doc;
+            var cables = Run(out doc);
+            // Rows of two boxes left of the inverter (1301/1302 below, 1307/1308 above) name their cables from
+            // characters 1-4 of 编号; single rows, and rows right of the inverter, from characters 0-3.
+            Assert.Equal(new[] { "Cable_1303", "Cable_1304", "Cable_1305", "Cable_1306", "Cable_3011", "Cable_3021", "Cable_3071", "Cable_3081" },
+                cables.Keys.OrderBy(n => n, StringComparer.Ordinal));
+            foreach (FamilyInstance cable in cables.Values)
+            {
+                IList<XYZ> points = Curve(cable).Tessellate();
+                XYZ start = points.First(), end = points.Last();
+                // Off the legs down from the box and up to the inverter, the cable lies 0.8 m below the ground.
+                foreach (XYZ p in points.Where(p => Math.Abs(p.X - start.X) + Math.Abs(p.Y - start.Y) > 1e-9 && Math.Abs(p.X - end.X) + Math.Abs(p.Y - end.Y) > 1e-9))
+                    Assert.Equal(0.005 * p.X - 0.8 / 0.3048, p.Z, 6);
+            }
+        }
+    }
+}
