@@ -1,12 +1,9 @@
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace PridaLor
 {
@@ -360,7 +357,7 @@ namespace PridaLor
             return judge;
         }
         //在视图下获取阳光的方向的面
-        public static XYZ GetSunDirection(View view, double framecount)
+        public static XYZ GetSunDirection(Autodesk.Revit.DB.View view, double framecount)
         {
             XYZ sunlightDirection = new XYZ(0, 0, 0);
             XYZ normlight = XYZ.BasisY;

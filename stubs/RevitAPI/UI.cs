@@ -31,7 +31,7 @@ namespace Autodesk.Revit.UI
 
     public class UIApplication
     {
-        public UIApplication(ApplicationServices.Application application) { Application = application; }
+        public UIApplication(ApplicationServices.Application application) { Application = application; ExternalEvent.host = this; }
         public ApplicationServices.Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; }
     }
