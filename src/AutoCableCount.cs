@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using System.Windows;
 using Autodesk.Revit.Attributes;
 using OfficeOpenXml;
 using System.IO;
@@ -38,9 +37,9 @@ namespace PridaLor
             try
             {
                 //模板文件路径
-                string FilePath = @"D:\新能源开发.xlsx";
+                string FilePath = @"D:/新能源开发.xlsx";
                 //导出位置
-                string codingfilepath = @"C:\Program Files\LorlazaPlatform\资源文件夹\LorlazaBuliding\";
+                string codingfilepath = @"C:/Program Files/LorlazaPlatform/资源文件夹/LorlazaBuliding/";
                 FileInfo codingfile = new FileInfo(FilePath);
 
                 using (ExcelPackage package = new ExcelPackage(codingfile))

@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
-using AddRecoder;
 
 namespace PridaLor
 {
@@ -81,8 +80,6 @@ namespace PridaLor
             }
             View plan = null;
             FilteredElementCollector filter1 = new FilteredElementCollector(doc).OfClass(typeof(ViewPlan));
-            // Only the first floor plan is examined, because of the break; plan stays null unless
-            // that plan's level is at elevation 0.
             foreach (ViewPlan fec in filter1)
             {
                 if (fec.ViewType == ViewType.FloorPlan)
@@ -90,8 +87,8 @@ namespace PridaLor
                     if (fec.GenLevel.Elevation == 0)
                     {
                         plan = fec;
+                        break;
                     }
-                    break;
                 }
             }
             double width = 0;

@@ -21,11 +21,11 @@ namespace PridaLor
 		/// <summary>
 		/// 二维文件的存储位置
 		/// </summary>
-		public string PathString = @"C:\ProgramData\Autodesk\Revit\Addins\2017\LorlazaBuliding\";
+		public string PathString = @"C:/ProgramData/Autodesk/Revit/Addins/2017/LorlazaBuliding/";
 		/// <summary>
 		/// 模板excel文件存储位置
 		/// </summary>
-		public string FilePathString = @"C:\ProgramData\Autodesk\Revit\Addins\2017\LorlazaBuliding\光伏记录表.xlsx";
+		public string FilePathString = @"C:/ProgramData/Autodesk/Revit/Addins/2017/LorlazaBuliding/光伏记录表.xlsx";
 		public string OpenExcelInfo = "";
 
 		public List<string> LiYongXiShuExcel = new List<string>();
@@ -125,14 +125,9 @@ namespace PridaLor
 							Indexs.Clear();
                             for (int i = 1; i <= xworkSheet.Dimension.Rows; i++)
                                 {
-                                    // A blank cell in column 3 within the used range throws here
-                                    // and, through the outer catch, ends the whole command
-                                    // silently.
-                                    var Column1 = xworkSheet.Cells[i, 3].Value.ToString();
+                                    var Column1 = Convert.ToString(xworkSheet.Cells[i, 3].Value);
 
-                                    // Matching is by substring of column 3 against the box id, so
-                                    // box 12 also matches rows holding 112 or 1203.
-                                    if (Column1.Contains(v.Id.ToString()))
+                                    if (Column1 == v.Id.ToString())
                                     {
 
                                         Indexs.Add(i);
@@ -387,9 +382,7 @@ namespace PridaLor
 					{
 						foreach (FamilyInstance f in NoteList)
 						{
-							// HasValue is true for a set empty string, so cleared panels still get
-							// an empty-text note attempt.
-							if (f.LookupParameter("标记").HasValue)
+							if (f.LookupParameter("标记").HasValue && f.LookupParameter("标记").AsString() != "")
 							{
 								// Label sits 0.2 feet below the panel's insertion point in the
 								// plan's Y direction.
