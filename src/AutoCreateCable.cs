@@ -5,7 +5,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using OfficeOpenXml;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,8 +20,8 @@ namespace PridaLor
         public List<FamilyInstance> List_AllSydeTia = new List<FamilyInstance> { };
         public List<FamilyInstance> List_AllNiBianQi = new List<FamilyInstance> { };
         public string RecorderPath = "C:\\ProgramData\\Autodesk\\Revit\\Addins\\2017\\LorlazaBuliding\\recorder.txt";
-        public string PathString = "C:\\ProgramData\\Autodesk\\Revit\\Addins\\2017\\LorlazaBuliding\\";
-        public string FilePathString = "C:\\ProgramData\\Autodesk\\Revit\\Addins\\2017\\LorlazaBuliding\\光伏记录表.xlsx";
+        public string PathString = "C:/ProgramData/Autodesk/Revit/Addins/2017/LorlazaBuliding/";
+        public string FilePathString = "C:/ProgramData/Autodesk/Revit/Addins/2017/LorlazaBuliding/光伏记录表.xlsx";
         public FamilySymbol FamilySymbol_ShowBall = null;
         public ElementId HuiLiuXiangID = null;
         public Int32 AllCount = 16;
@@ -300,11 +299,11 @@ namespace PridaLor
 
                     XYZ newpoint2 = NiBianQi_Point - new XYZ(0, 0, 10);
                     Line newpoint_to_newpoint2 = Line.CreateBound(NewPoint, newpoint2);
-                    XYZ newpoint_to_newpoint2_point1 = newball_to_newpoint.Evaluate(0.1, true);
-                    XYZ newpoint_to_newpoint2_point2 = newball_to_newpoint.Evaluate(0.9, true);
+                    XYZ newpoint_to_newpoint2_point1 = newpoint_to_newpoint2.Evaluate(0.1, true);
+                    XYZ newpoint_to_newpoint2_point2 = newpoint_to_newpoint2.Evaluate(0.9, true);
 
                     Line newpoint2_to_niblanqi = Line.CreateBound(newpoint2, NiBianQi_Point);
-                    XYZ newpoint2_to_niblanqi_point1 = newball_to_newpoint.Evaluate(0.1, true);
+                    XYZ newpoint2_to_niblanqi_point1 = newpoint2_to_niblanqi.Evaluate(0.1, true);
 
                     List<XYZ> CableList = new List<XYZ>();
                     CableList.Add(WhereIsPut);

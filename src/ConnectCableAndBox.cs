@@ -7,9 +7,7 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
 using System.IO;
 using OfficeOpenXml;
-using System.Windows;
 using Autodesk.Revit.DB.Mechanical;
-using System.Windows.Forms;
 namespace PridaLor
 {
     [Transaction(TransactionMode.Manual)]
@@ -18,8 +16,8 @@ namespace PridaLor
     class ConnectCableAndBox : IExternalCommand
     {
         public string RecorderPath = @"C:\ProgramData\Autodesk\Revit\Addins\2017\LorlazaBuliding\recorder.txt";
-        public string PathString = @"C:\ProgramData\Autodesk\Revit\Addins\2017\LorlazaBuliding\";
-        public string FilePathString = @"C:\ProgramData\Autodesk\Revit\Addins\2017\LorlazaBuliding\光伏记录表.xlsx";
+        public string PathString = @"C:/ProgramData/Autodesk/Revit/Addins/2017/LorlazaBuliding/";
+        public string FilePathString = @"C:/ProgramData/Autodesk/Revit/Addins/2017/LorlazaBuliding/光伏记录表.xlsx";
         public string OpenExcelInfo = "";
         /// <summary>
         /// Maximum number of panels connected to one box per run.
@@ -267,39 +265,38 @@ namespace PridaLor
                     int idcount = 0;
                     int SmallmarComponent = 0, bigmarComponent = 0, yushu = 0;
                     int shiwan = 0;
-                    // These values are assigned only inside this loop. If the spreadsheet held no
-                    // link rows, idcount stays 0 for the face search below. The loop also deletes
-                    // the cable already recorded for this panel before a new one is routed.
+                    string curFamilyName = Fi.Symbol.Family.Name;
+                    List<string> MYList = curFamilyName.Split('_').ToList();
+                    // The last '_'-separated part of the panel family name carries a
+                    // one-character code and a numeric remainder. Example: a family ending in
+                    // "_410" gives firsts "4" and second "10". So idcount = 4,
+                    // SmallmarComponent = 10, yushu = 10*3 = 30 and shiwan = 10*4 = 40. A code
+                    // of "2" with "_26" gives idcount 2, yushu 0 and shiwan 6. Any other first
+                    // character leaves these values unchanged. The last part must be at least
+                    // one character long, or Substring throws.
+                    string firsts = MYList[MYList.Count - 1].Substring(0, 1);
+                   string second= MYList[MYList.Count - 1].Substring(1, MYList[MYList.Count-1].Length-1);
+                    if (firsts=="2")
+                    {
+                        idcount =Convert.ToInt16( firsts);
+                        SmallmarComponent = Convert.ToInt16(second);
+                        yushu = 0;
+                        shiwan = SmallmarComponent;
+                    }
+                    if (firsts == "4")
+                    {
+                        short temp= Convert.ToInt16(firsts);
+                        idcount = temp;
+                        idcount = temp;
+                        SmallmarComponent = Convert.ToInt16(second);
+                        yushu = Convert.ToInt16(second) * (Convert.ToInt16(firsts) - 1);
+                        shiwan = Convert.ToInt16(second) * Convert.ToInt16(firsts);
+                    }
+                    // The loop below deletes the cable already recorded for this panel before a
+                    // new one is routed.
                     // Because IsIn is never set true, every panel within the cap is rerouted.
                     for (int ii = 0; ii < SydeTiaAndClass_List.Count(); ii++)
                     {
-                        string curFamilyName = Fi.Symbol.Family.Name;
-                        List<string> MYList = curFamilyName.Split('_').ToList();
-                        // The last '_'-separated part of the panel family name carries a
-                        // one-character code and a numeric remainder. Example: a family ending in
-                        // "_410" gives firsts "4" and second "10". So idcount = 4,
-                        // SmallmarComponent = 10, yushu = 10*3 = 30 and shiwan = 10*4 = 40. A code
-                        // of "2" with "_26" gives idcount 2, yushu 0 and shiwan 6. Any other first
-                        // character leaves these values unchanged. The last part must be at least
-                        // one character long, or Substring throws.
-                        string firsts = MYList[MYList.Count - 1].Substring(0, 1);
-                       string second= MYList[MYList.Count - 1].Substring(1, MYList[MYList.Count-1].Length-1);
-                        if (firsts=="2")
-                        {
-                            idcount =Convert.ToInt16( firsts);
-                            SmallmarComponent = Convert.ToInt16(second);
-                            yushu = 0;
-                            shiwan = SmallmarComponent;
-                        }
-                        if (firsts == "4")
-                        {
-                            short temp= Convert.ToInt16(firsts);
-                            idcount = temp;
-                            idcount = temp;
-                            SmallmarComponent = Convert.ToInt16(second);
-                            yushu = Convert.ToInt16(second) * (Convert.ToInt16(firsts) - 1);
-                            shiwan = Convert.ToInt16(second) * Convert.ToInt16(firsts);
-                        }
                         // The match is a substring test on the stored panel id text, not an
                         // equality test. The first matching row ends the loop.
                         if (SydeTiaAndClass_List[ii].SydeTiaBanID.Contains((tempeId).ToString()))
