@@ -17,7 +17,7 @@ namespace Autodesk.Revit.DB.Mechanical
     public class FlexDuct : Element
     {
         internal List<XYZ> points = new List<XYZ>();
-        public FlexDuct() { category = BuiltInCategory.OST_FlexDuctCurves; }
+        internal FlexDuct() { category = BuiltInCategory.OST_FlexDuctCurves; }
 
         public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId,
             XYZ startTangent, XYZ endTangent, IList<XYZ> points)
