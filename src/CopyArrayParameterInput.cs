@@ -15,7 +15,7 @@ namespace PridaLor
         /// The file's first line holds '&amp;'-separated fields, and only the third field (index 2)
         /// is this dialog's angle.
         /// </summary>
-        public string RecoderPath = "D:\\PvModuleSettingRecoder.txt";
+        public string RecoderPath = "D:/PvModuleSettingRecoder.txt";
         public string oldparameter = "";
         public bool IsSure = false;
         public CopyArrayParameterInput()

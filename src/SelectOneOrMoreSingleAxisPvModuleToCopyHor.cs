@@ -212,11 +212,10 @@ namespace PridaLor
                                  Number = Number + 1;
                             }
 
-                            // Only the last character is dropped before the number is appended,
-                            // while two digits were read; a label ending "09" becomes the prefix
-                            // plus "0" plus "10". With no "注释" parameter the label is empty and
-                            // Substring(0, -1) throws.
-                            LastDrawingLabel = DrawingLabel.Substring(0, DrawingLabel.Length - 1) + Number;
+                            // The two digits read are replaced by the next number, kept to two
+                            // digits ("A09" becomes "A10"). With no "注释" parameter the label is
+                            // empty and Substring(0, -2) throws.
+                            LastDrawingLabel = DrawingLabel.Substring(0, DrawingLabel.Length - 2) + Number.ToString("00");
 
 
 
@@ -282,10 +281,10 @@ namespace PridaLor
 
             try
             {
-                // Only the corrected topography is searched, and the intersector looks for edges
+                // Only the corrected topography is searched, and the intersector looks for faces
                 // in the given 3D view; a null view or non-3D active view ends up in the outer
                 // catch.
-                ReferenceIntersector TopWasIntersector = new ReferenceIntersector(CorrectTopoGraph.Id, FindReferenceTarget.Edge, activeview);
+                ReferenceIntersector TopWasIntersector = new ReferenceIntersector(CorrectTopoGraph.Id, FindReferenceTarget.Face, activeview);
 
                 // Normalize makes the ray direction unit length, so the magnitude passed in as
                 // sundirection has no effect.

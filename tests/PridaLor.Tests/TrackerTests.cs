@@ -1,0 +1,71 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace PridaLor.Tests
+{
+    public class TrackerTests
+    {
+        static double Ground(XYZ p) => 0.05 * p.X + 0.1 * p.Y; // the test model's terrain
+
+        static FamilyInstance[] Trackers(Document doc) =>
+            new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToArray();
+
+        static XYZ At(FamilyInstance fi) => ((LocationPoint)fi.Location).Point;
+
+        [Fact]
+        public void SingleAxisPvModulePlacesOneTrackerOnTheTerrain()
+        {
+            Document doc;
+            Assert.Equal(Result.Succeeded, RevitRun.Execute(new SingleAxisPvModule(), RevitRun.Model("trackers.xml"), "100 100 0\n90 100 0\n", out doc));
+            FamilyInstance fi = Trackers(RevitRun.Open(doc.PathName)).Single(t => t.Id.IntegerValue != 8);
+            Assert.Equal("带参数控制平单轴支架", fi.Symbol.Name);
+            Assert.True(fi.Host is ReferencePlane);
+            // Half a width east of the first pick, 5 ft above the ground below it.
+            Assert.Equal(100 + 6.5617 / 2, At(fi).X, 1);
+            Assert.Equal(Ground(At(fi)) + 5, At(fi).Z, 3);
+            Assert.Equal(-0.7 / 304.8, fi.LookupParameter("偏移").AsDouble(), 6);
+        }
+
+        static Result CopyHor(string count, bool sure, out Document doc)
+        {
+            RevitRun.WhenShown<CopyArrayParameterInput>(f =>
+            {
+                f.textBox_CopyCount.Text = count;
+                f.textBox_UserDistance.Text = "600";
+                ((Button)f.Controls.Find(sure ? "button_MakeSure" : "button_Cancel", true)[0]).PerformClick();
+            });
+            Result r = RevitRun.Execute(new SelectOneOrMoreSingleAxisPvModuleToCopyHor(), RevitRun.Model("trackers.xml"), "8\n", out doc);
+            doc = RevitRun.Open(doc.PathName);
+            return r;
+        }
+
+        [Fact]
+        public void CopyHorPlacesCopiesEastOnTheGroundNumberedOn()
+        {
+            Document doc;
+            Assert.Equal(Result.Succeeded, CopyHor("3", true, out doc));
+            FamilyInstance[] all = Trackers(doc).OrderBy(t => At(t).X).ToArray();
+            Assert.Equal(4, all.Length);
+            // Each copy about one width (its box in X) and the 600 mm gap east of the one before, 3 ft above the ground below it.
+            for (int i = 1; i < 4; i++)
+            {
+                Assert.InRange(At(all[i]).X - At(all[i - 1]).X, 6 + 600 / 304.8, 7.5 + 600 / 304.8);
+                Assert.Equal(Ground(At(all[i])) + 3, At(all[i]).Z, 3);
+            }
+            Assert.Equal(new[] { "A09", "A10", "A11", "A12" }, all.Select(t => t.LookupParameter("注释").AsString()));
+            Assert.Equal("36", File.ReadAllText("D:/PvModuleSettingRecoder.txt").Split('&')[2]); // the angle is kept
+        }
+
+        [Fact]
+        public void CopyHorAddsNothingWhenTheDialogIsCancelled()
+        {
+            Document doc;
+            Assert.Equal(Result.Succeeded, CopyHor("3", false, out doc));
+            Assert.Single(Trackers(doc));
+        }
+    }
+}
