@@ -31,8 +31,6 @@ namespace Autodesk.Revit.DB
         public string Title { get; internal set; } = "";
         public string PathName { get; internal set; } = "";
         public bool IsFamilyDocument { get; internal set; }
-        public bool IsModifiable => openTransaction != null;
-        public bool IsReadOnly => false;
         public View ActiveView => GetElement(new ElementId(activeViewId)) as View;
         public Creation.Document Create { get; }
         public ApplicationServices.Application Application { get; internal set; } = new ApplicationServices.Application();
@@ -59,8 +57,6 @@ namespace Autodesk.Revit.DB
             }
             return deleted;
         }
-
-        public void Regenerate() { }
 
         internal void CheckModifiable()
         {
@@ -124,8 +120,6 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document, string name) { doc = document; Name = name; }
         public string Name { get; set; }
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status == TransactionStatus.Started;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
         public TransactionStatus Start()
         {
             if (doc.openTransaction != null)
@@ -148,8 +142,6 @@ namespace Autodesk.Revit.DB
             doc.openTransaction = null;
             return status = TransactionStatus.RolledBack;
         }
-        public FailureHandlingOptions GetFailureHandlingOptions() => new FailureHandlingOptions();
-        public void SetFailureHandlingOptions(FailureHandlingOptions options) { }
         public void Dispose() { if (status == TransactionStatus.Started) RollBack(); }
     }
 
@@ -165,13 +157,6 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element e) => type.IsInstanceOfType(e);
     }
 
-    public class ElementCategoryFilter : ElementFilter
-    {
-        readonly BuiltInCategory category;
-        public ElementCategoryFilter(BuiltInCategory category) { this.category = category; }
-        public override bool PassesFilter(Element e) => e.category == category;
-    }
-
     public class FilteredElementCollector : IEnumerable<Element>
     {
         IEnumerable<Element> items;
@@ -182,14 +167,8 @@ namespace Autodesk.Revit.DB
             items = document.elements.Values.Where(e => !e.hiddenIn.Contains(viewId.IntegerValue) && !(e is ElementType) && !(e is View)).ToList();
         }
         public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
-        public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
         public FilteredElementCollector WherePasses(ElementFilter filter) { items = items.Where(filter.PassesFilter).ToList(); return this; }
-        public FilteredElementCollector WhereElementIsNotElementType() { items = items.Where(e => !(e is ElementType)).ToList(); return this; }
-        public FilteredElementCollector WhereElementIsElementType() { items = items.Where(e => e is ElementType).ToList(); return this; }
-        public IList<Element> ToElements() => items.ToList();
         public ICollection<ElementId> ToElementIds() => items.Select(e => e.Id).ToList();
-        public Element FirstElement() => items.FirstOrDefault();
-        public int GetElementCount() => items.Count();
         public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -226,7 +205,5 @@ namespace Autodesk.Revit.DB
             if (area(currentDisplayUnit) != area(desiredDisplayUnit)) throw new Autodesk.Revit.Exceptions.ArgumentException("The units are of different kinds.");
             return value * Internal(currentDisplayUnit) / Internal(desiredDisplayUnit);
         }
-        public static double ConvertToInternalUnits(double value, DisplayUnitType unit) => value * Internal(unit);
-        public static double ConvertFromInternalUnits(double value, DisplayUnitType unit) => value / Internal(unit);
     }
 }

@@ -72,7 +72,6 @@ namespace Autodesk.Revit.DB
         public StorageType StorageType { get; }
         public bool IsReadOnly { get; internal set; }
         public bool HasValue => value != null;
-        public ElementId Id => new ElementId(-Math.Abs(Definition.Name.GetHashCode() % 1000000) - 1);
 
         public string AsString() => StorageType == StorageType.String ? (string)value : null;
         public double AsDouble() => StorageType == StorageType.Double && value != null ? (double)value : 0.0;
@@ -127,17 +126,12 @@ namespace Autodesk.Revit.DB
     public class ParameterSet : IEnumerable
     {
         internal List<Parameter> items;
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     public class ElementSet : IEnumerable
     {
         readonly List<Element> items = new List<Element>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public void Insert(Element e) => items.Add(e);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -204,7 +198,6 @@ namespace Autodesk.Revit.DB
     public class LocationPoint : Location
     {
         public XYZ Point => ((FamilyInstance)owner).transform.Origin;
-        public double Rotation { get { XYZ x = ((FamilyInstance)owner).transform.BasisX; return Math.Atan2(x.Y, x.X); } }
     }
 
     public class ElementType : Element
@@ -259,7 +252,6 @@ namespace Autodesk.Revit.DB
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
-        public bool IsValid => true;
     }
 
     public class Material : Element

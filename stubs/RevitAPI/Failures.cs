@@ -48,9 +48,4 @@ namespace Autodesk.Revit.DB
     {
         FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
     }
-
-    public class FailureHandlingOptions
-    {
-        public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) => this;
-    }
 }

@@ -120,8 +120,6 @@ namespace Autodesk.Revit.DB
     public class ReferencePlane : Element
     {
         internal XYZ bubbleEnd, freeEnd, thirdPoint;
-        public XYZ BubbleEnd => bubbleEnd;
-        public XYZ FreeEnd => freeEnd;
         public XYZ Direction => (freeEnd - bubbleEnd).Normalize();
         public XYZ Normal => Direction.CrossProduct(thirdPoint - bubbleEnd).Normalize();
         public Plane GetPlane() => new Plane { Origin = bubbleEnd, XVec = Direction, Normal = Normal, YVec = Normal.CrossProduct(Direction) };

@@ -25,10 +25,6 @@ namespace Autodesk.Revit.DB
         public static XYZ operator *(XYZ a, double d) => new XYZ(a.X * d, a.Y * d, a.Z * d);
         public static XYZ operator *(double d, XYZ a) => a * d;
         public static XYZ operator /(XYZ a, double d) => new XYZ(a.X / d, a.Y / d, a.Z / d);
-        public XYZ Add(XYZ o) => this + o;
-        public XYZ Subtract(XYZ o) => this - o;
-        public XYZ Multiply(double d) => this * d;
-        public XYZ Negate() => -this;
         public double DotProduct(XYZ o) => X * o.X + Y * o.Y + Z * o.Z;
         public XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
         public double GetLength() => Math.Sqrt(DotProduct(this));
@@ -53,34 +49,15 @@ namespace Autodesk.Revit.DB
         public static Transform Identity => new Transform();
         public static Transform CreateTranslation(XYZ v) => new Transform { Origin = v };
         /// <summary>Rotation by angle (radians) about an axis through the origin.</summary>
-        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
-        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ point)
+        public static Transform CreateRotation(XYZ axis, double angle)
         {
             XYZ k = axis.Normalize();
             Func<XYZ, XYZ> rot = v => v * Math.Cos(angle) + k.CrossProduct(v) * Math.Sin(angle) + k * (k.DotProduct(v) * (1 - Math.Cos(angle)));
-            var t = new Transform { BasisX = rot(XYZ.BasisX), BasisY = rot(XYZ.BasisY), BasisZ = rot(XYZ.BasisZ) };
-            t.Origin = point - t.OfVector(point);
-            return t;
+            return new Transform { BasisX = rot(XYZ.BasisX), BasisY = rot(XYZ.BasisY), BasisZ = rot(XYZ.BasisZ) };
         }
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
         public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
         public Transform Multiply(Transform r) => new Transform { Origin = OfPoint(r.Origin), BasisX = OfVector(r.BasisX), BasisY = OfVector(r.BasisY), BasisZ = OfVector(r.BasisZ) };
-        public static Transform operator *(Transform a, Transform b) => a.Multiply(b);
-        public Transform Inverse
-        {
-            get
-            {
-                // The bases are orthonormal here, so the inverse is the transpose.
-                var t = new Transform
-                {
-                    BasisX = new XYZ(BasisX.X, BasisY.X, BasisZ.X),
-                    BasisY = new XYZ(BasisX.Y, BasisY.Y, BasisZ.Y),
-                    BasisZ = new XYZ(BasisX.Z, BasisY.Z, BasisZ.Z)
-                };
-                t.Origin = -t.OfVector(Origin);
-                return t;
-            }
-        }
     }
 
     public class Plane
@@ -89,19 +66,12 @@ namespace Autodesk.Revit.DB
         public XYZ Normal { get; internal set; }
         public XYZ XVec { get; internal set; }
         public XYZ YVec { get; internal set; }
-        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin)
-        {
-            XYZ n = normal.Normalize();
-            XYZ x = Math.Abs(n.Z) > 0.999 ? XYZ.BasisX : XYZ.BasisZ.CrossProduct(n).Normalize();
-            return new Plane { Origin = origin, Normal = n, XVec = x, YVec = n.CrossProduct(x) };
-        }
     }
 
     public class BoundingBoxXYZ
     {
         public XYZ Min { get; set; }
         public XYZ Max { get; set; }
-        public Transform Transform { get; set; } = Transform.Identity;
         internal static BoundingBoxXYZ Of(IEnumerable<XYZ> points)
         {
             var list = points.ToList();
@@ -127,7 +97,6 @@ namespace Autodesk.Revit.DB
         public XYZ GetEndPoint(int index) => index == 0 ? pts[0] : pts[pts.Count - 1];
         public virtual double Length { get { double l = 0; for (int i = 1; i < pts.Count; i++) l += pts[i - 1].DistanceTo(pts[i]); return l; } }
         public double ApproximateLength => Length;
-        public bool IsBound => true;
         /// <summary>Point at a parameter; normalized runs 0..1 along the length, raw runs 0..Length.</summary>
         public XYZ Evaluate(double parameter, bool normalized)
         {
@@ -161,7 +130,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A spline through its points, measured here as the polyline through them.</summary>
     public class HermiteSpline : Curve
     {
-        public IList<XYZ> ControlPoints => pts;
         internal override GeometryObject Transformed(Transform t) => new HermiteSpline { pts = pts.Select(t.OfPoint).ToList() };
     }
 
@@ -210,8 +178,6 @@ namespace Autodesk.Revit.DB
         }
         public double Area => Triangles().Sum(t => (t[1] - t[0]).CrossProduct(t[2] - t[0]).GetLength() / 2);
         public Mesh Triangulate() => new Mesh { tris = Triangles().ToList() };
-        public Mesh Triangulate(double levelOfDetail) => Triangulate();
-        public XYZ ComputeNormal(UV uv) => Normal(poly);
         internal override IEnumerable<XYZ[]> Triangles()
         {
             for (int i = 1; i + 1 < poly.Count; i++) yield return new[] { poly[0], poly[i], poly[i + 1] };
@@ -223,24 +189,13 @@ namespace Autodesk.Revit.DB
     {
         public XYZ FaceNormal => Normal(poly);
         public XYZ Origin => poly[0];
-        public XYZ XVector => (poly[1] - poly[0]).Normalize();
-        public XYZ YVector => FaceNormal.CrossProduct(XVector);
-    }
-
-    public class UV
-    {
-        public UV(double u, double v) { U = u; V = v; }
-        public double U { get; }
-        public double V { get; }
     }
 
     public class FaceArray : IEnumerable
     {
         internal List<Face> items = new List<Face>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public Face get_Item(int i) => items[i];
-        public void Append(Face f) => items.Add(f);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -248,16 +203,6 @@ namespace Autodesk.Revit.DB
     {
         internal List<Face> faces = new List<Face>();
         public FaceArray Faces => new FaceArray { items = faces };
-        public double SurfaceArea => faces.Sum(f => f.Area);
-        public double Volume
-        {
-            get
-            {
-                double v = 0; // divergence theorem over the outward triangles
-                foreach (var t in Triangles()) v += t[0].DotProduct(t[1].CrossProduct(t[2])) / 6;
-                return Math.Abs(v);
-            }
-        }
         internal override IEnumerable<XYZ[]> Triangles() => faces.SelectMany(f => f.Triangles());
         internal override GeometryObject Transformed(Transform t) => new Solid { faces = faces.Select(f => (Face)f.Transformed(t)).ToList() };
         /// <summary>A box from min to max corner, its faces outward, each face starting at its lowest corner.</summary>
@@ -315,9 +260,8 @@ namespace Autodesk.Revit.DB
     public class ReferenceWithContext
     {
         readonly Reference reference;
-        internal ReferenceWithContext(Reference r, double proximity) { reference = r; Proximity = proximity; }
+        internal ReferenceWithContext(Reference r) { reference = r; }
         public Reference GetReference() => reference;
-        public double Proximity { get; }
     }
 
     /// <summary>Casts a real ray against the target element's triangles (faces) or triangle sides (edges).</summary>
@@ -343,7 +287,7 @@ namespace Autodesk.Revit.DB
                 if (s >= 0 && s < best) best = s;
             }
             if (best == double.MaxValue) return null;
-            return new ReferenceWithContext(new Reference(target, origin + d * best), best);
+            return new ReferenceWithContext(new Reference(target, origin + d * best));
         }
 
         static double TriangleHit(XYZ o, XYZ d, XYZ[] t)
@@ -384,17 +328,11 @@ namespace Autodesk.Revit.DB
         internal ElementId MaterialId { get; }
     }
 
-    public enum TessellatedShapeBuilderTarget { AnyGeometry, Solid, Mesh }
-    public enum TessellatedShapeBuilderFallback { Mesh, Abort, Salvage }
-
     public class TessellatedShapeBuilder
     {
         readonly List<Face> faces = new List<Face>();
         bool open;
         TessellatedShapeBuilderResult result;
-        public TessellatedShapeBuilderTarget Target { get; set; }
-        public TessellatedShapeBuilderFallback Fallback { get; set; }
-        public ElementId GraphicsStyleId { get; set; }
         public void OpenConnectedFaceSet(bool isSolid) { open = true; }
         public void AddFace(TessellatedFace face)
         {
@@ -404,7 +342,6 @@ namespace Autodesk.Revit.DB
         public void CloseConnectedFaceSet() { open = false; }
         public void Build() { result = new TessellatedShapeBuilderResult(new Solid { faces = faces.ToList() }); }
         public TessellatedShapeBuilderResult GetBuildResult() => result;
-        public void Clear() { faces.Clear(); result = null; }
     }
 
     public class TessellatedShapeBuilderResult

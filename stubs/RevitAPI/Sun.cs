@@ -3,6 +3,7 @@
 // altitude and azimuth in a frame are worked out from the place and the frame's time.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Autodesk.Revit.DB
@@ -49,6 +50,6 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>Revit gives each view its sun settings; the stand-in's model holds one, which all views share.</summary>
         public SunAndShadowSettings SunAndShadowSettings =>
-            new FilteredElementCollector(Document).OfClass(typeof(SunAndShadowSettings)).FirstElement() as SunAndShadowSettings;
+            new FilteredElementCollector(Document).OfClass(typeof(SunAndShadowSettings)).FirstOrDefault() as SunAndShadowSettings;
     }
 }

@@ -25,8 +25,6 @@ namespace Autodesk.Revit.UI
     {
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
-        public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
-        public View View => Application.ActiveUIDocument?.Document.ActiveView;
     }
 
     public class UIApplication
@@ -107,7 +105,6 @@ namespace Autodesk.Revit.UI
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
         public System.Windows.Media.ImageSource LargeImage { get; set; }
-        public System.Windows.Media.ImageSource Image { get; set; }
     }
 
     public class PushButton : RibbonItem
@@ -156,11 +153,7 @@ namespace Autodesk.Revit.UI.Selection
     public class Selection
     {
         readonly Document doc;
-        ICollection<ElementId> selected = new List<ElementId>();
         internal Selection(Document doc) { this.doc = doc; }
-
-        public ICollection<ElementId> GetElementIds() => selected.ToList();
-        public void SetElementIds(ICollection<ElementId> ids) { selected = ids.ToList(); }
 
         static string Ask(string prompt)
         {
@@ -213,8 +206,6 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public partial class Application
     {
-        public string VersionNumber => "2018";
-        public string VersionName => "Autodesk Revit 2018";
         /// <summary>Opens a project or family file (the stand-in's XML model format).</summary>
         public Autodesk.Revit.DB.Document OpenDocumentFile(string fileName)
         {
