@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
     {
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(BuiltInCategory category) { IntegerValue = (int)category; }
-        public ElementId(BuiltInParameter parameter) { IntegerValue = (int)parameter; }
         public int IntegerValue { get; }
         public static ElementId InvalidElementId => new ElementId(-1);
         public override bool Equals(object o) => o is ElementId e && e.IntegerValue == IntegerValue;
@@ -31,18 +30,11 @@ namespace Autodesk.Revit.DB
         OST_GenericModel = -2000151,
         OST_ElectricalEquipment = -2001040,
         OST_Topography = -2001340,
-        OST_Levels = -2000240,
-        OST_Views = -2000279,
-        OST_Materials = -2000700,
         OST_TextNotes = -2000300,
-        OST_CLines = -2000069,
-        OST_FlexDuctCurves = -2008020,
-        OST_DuctSystem = -2008015,
-        OST_ReferencePoints = -2000710,
-        OST_SplineThruPts = -2000075
+        OST_FlexDuctCurves = -2008020
     }
 
-    public enum BuiltInParameter { INVALID = -1, PROJECTED_SURFACE_AREA = -1001222, ALL_MODEL_INSTANCE_COMMENTS = -1010106 }
+    public enum BuiltInParameter { INVALID = -1, PROJECTED_SURFACE_AREA = -1001222 }
 
     public enum StorageType { None, Integer, Double, String, ElementId }
 

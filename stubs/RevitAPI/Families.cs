@@ -69,7 +69,7 @@ namespace Autodesk.Revit.DB
             else
             {
                 double r = ModelFile.D(l, "rotation") * Math.PI / 180;
-                transform = Transform.CreateRotation(XYZ.BasisZ, r).Multiply(Transform.Identity);
+                transform = Transform.CreateRotation(XYZ.BasisZ, r);
                 transform.Origin = ModelFile.Point((string)l.Attribute("point"));
             }
         }
