@@ -410,13 +410,12 @@ namespace PridaLor
                     //判断
                     ElementId sydeTiaId = List_AllSydeTia[i].Id;
                     // haveCable ends up true only when a sheet row for this array names a cable
-                    // that still exists. The test uses string Contains, so it matches any stored
-                    // id that contains this id as a substring. Only the first matching row is
+                    // that still exists. Only the first row whose array id equals this id is
                     // looked at.
                     Boolean haveCable = false;
                     for (int a = 0; a < SydeTiaAndClass_List.Count(); a++)
                     {
-                        if (SydeTiaAndClass_List[a].SydeTiaBanID.Contains(sydeTiaId.ToString()))
+                        if (SydeTiaAndClass_List[a].SydeTiaBanID == sydeTiaId.ToString())
                         {
                             ElementId CheckElementId = new ElementId(Convert.ToInt32(SydeTiaAndClass_List[a].CableID));
                             Autodesk.Revit.DB.Element CheckElementCable = doc.GetElement(CheckElementId);
@@ -774,8 +773,10 @@ namespace PridaLor
                                     list_Cable4.Add(line_9.Evaluate(0.95, true));
                                     transCableChange_2.Commit();
                                 }
-
-                                list_Cable4.Add(list_Cable2[Number22]);
+                                else
+                                {
+                                    list_Cable4.Add(list_Cable2[Number22]);
+                                }
                             }
                             for (int Number3 = list_Cable3.Count - 1; Number3 >= 0; Number3--)
                             {
@@ -899,8 +900,10 @@ namespace PridaLor
                                     list_Cable4.Add(line_9.Evaluate(0.95, true));
                                     transCableChange_2.Commit();
                                 }
-
-                                list_Cable4.Add(list_Cable2[Number22]);
+                                else
+                                {
+                                    list_Cable4.Add(list_Cable2[Number22]);
+                                }
                             }
                             for (int Number3 = 0; Number3 < list_Cable3.Count(); Number3++)
                             {
@@ -1103,8 +1106,7 @@ namespace PridaLor
                     for (int i = 1;i<=excelWorksheet.Dimension.Rows;i++)
                         {
                             string HuiLiuXiangNumber = excelWorksheet.Cells[i, 3].Value.ToString();
-                            // Matching is by substring, in the same way as the panel lookup above.
-                            if (HuiLiuXiangNumber.Contains(HuiLiuxiang.Id.ToString()))
+                            if (HuiLiuXiangNumber == HuiLiuxiang.Id.ToString())
                             {
                                 SydeTiaNumber.Add(i);
                             }

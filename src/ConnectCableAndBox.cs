@@ -297,9 +297,8 @@ namespace PridaLor
                     // Because IsIn is never set true, every panel within the cap is rerouted.
                     for (int ii = 0; ii < SydeTiaAndClass_List.Count(); ii++)
                     {
-                        // The match is a substring test on the stored panel id text, not an
-                        // equality test. The first matching row ends the loop.
-                        if (SydeTiaAndClass_List[ii].SydeTiaBanID.Contains((tempeId).ToString()))
+                        // The first row whose stored panel id equals this id ends the loop.
+                        if (SydeTiaAndClass_List[ii].SydeTiaBanID == (tempeId).ToString())
                         {
                             ElementId dashedID = new ElementId(Convert.ToInt32(SydeTiaAndClass_List[ii].CableID));
                             Element dashedE = doc.GetElement(dashedID);
@@ -688,9 +687,8 @@ namespace PridaLor
                             }
                             // Assembles the route for a left-hand panel. DShapeV is taken in
                             // order. Right after element 1, four points at 30%, 60%, 75% and 95%
-                            // of the way from DShapeV[1] to DShapeV[Count-2] are inserted, and
-                            // then DShapeV[1] is added again by the line below. The extra interior
-                            // points shape the flexible duct's spline.
+                            // of the way from DShapeV[1] to DShapeV[Count-2] are inserted. The
+                            // extra interior points shape the flexible duct's spline.
                             totalDShape.Clear();
                             //arrange the position
                             for (int nn = 0; nn < DShapeV.Count; nn++)
@@ -711,7 +709,10 @@ namespace PridaLor
                                     }
 
                                 }
-                                totalDShape.Add(DShapeV[nn]);
+                                else
+                                {
+                                    totalDShape.Add(DShapeV[nn]);
+                                }
                             }
                             // DShapeH is taken in reverse, with interpolated points added at index
                             // Count-2 and at index 0. The interpolation at 636 reads DShapeH[1],
@@ -870,7 +871,10 @@ namespace PridaLor
                                     }
 
                                 }
-                                totalDShape.Add(DShapeV[nn]);
+                                else
+                                {
+                                    totalDShape.Add(DShapeV[nn]);
+                                }
                             }
                             for (int nn = 0; nn < DShapeH.Count; nn++)
                             {
@@ -1085,7 +1089,7 @@ namespace PridaLor
                         for (int i = 1; i <= myworkSheet.Dimension.Rows; i++)
                         {
                             string temp1 = ((myworkSheet.Cells[i, 3]).Value).ToString();
-                            if (temp1.Contains(((hf as FamilyInstance).Id).ToString()))//填入每一行的编号
+                            if (temp1 == ((hf as FamilyInstance).Id).ToString())//填入每一行的编号
                             {
                                 temprow.Add(i);
                             }

@@ -51,6 +51,16 @@ namespace PridaLor.Tests
 
         static string Param(Element e, string name) => e.LookupParameter(name).AsValueString();
 
+        /// <summary>The route's points, runs of one point taken once, are all different: the cable never turns back to a point it has left.</summary>
+        static void AssertRunsWithoutTurningBack(FlexDuct cable)
+        {
+            IList<XYZ> points = ((Curve)cable.get_Geometry(new Options()).Single()).Tessellate();
+            List<XYZ> route = points.Where((p, i) => i == 0 || !p.IsAlmostEqualTo(points[i - 1])).ToList();
+            for (int i = 0; i < route.Count; i++)
+                for (int j = i + 1; j < route.Count; j++)
+                    Assert.False(route[i].IsAlmostEqualTo(route[j]), "cable " + cable.Id + " comes back to point " + i + " at point " + j);
+        }
+
         static string[] Links(FamilyInstance box) => Enumerable.Range(1, 16).Select(i => box.LookupParameter("连接光伏板" + i).AsString()).Where(v => !string.IsNullOrEmpty(v)).ToArray();
 
         [Fact]
@@ -73,6 +83,7 @@ namespace PridaLor.Tests
 
             List<FlexDuct> arrayCables = cables.Where(c => c != inverterCable).ToList();
             Assert.All(arrayCables, c => Assert.Equal(box.Id.ToString(), c.LookupParameter("连接汇流箱").AsString()));
+            Assert.All(arrayCables, AssertRunsWithoutTurningBack);
             Assert.Equal(new[] { "13", "14", "15" }, arrayCables.Select(c => c.LookupParameter("连接光伏板").AsString()).OrderBy(v => v));
             foreach (int array in new[] { 13, 14, 15 }) Assert.Equal(box.Id.ToString(), doc.GetElement(new ElementId(array)).LookupParameter("连接汇流箱").AsString());
             double arrayLength = arrayCables.Sum(c => double.Parse(Param(c, "长度")));
@@ -126,6 +137,7 @@ namespace PridaLor.Tests
             foreach (string[] row in Rows().Where(r => r[0] != "15"))
             {
                 var cable = (FlexDuct)doc.GetElement(new ElementId(int.Parse(row[1])));
+                AssertRunsWithoutTurningBack(cable);
                 Assert.Equal("16", row[2]);
                 Assert.Equal("16", cable.LookupParameter("连接汇流箱").AsString());
                 Assert.Equal(row[0], cable.LookupParameter("连接光伏板").AsString());
@@ -148,6 +160,25 @@ namespace PridaLor.Tests
             Assert.Equal(new[] { "13", "15" }, Cables(doc).Select(c => c.LookupParameter("连接光伏板").AsString()).OrderBy(v => v));
             Assert.Equal(Cables(doc).Select(c => new[] { c.LookupParameter("连接光伏板").AsString(), c.Id.ToString(), "16" }).OrderBy(r => r[0]), Rows().OrderBy(r => r[0]));
             Assert.Equal(new[] { "13", "15" }, Links((FamilyInstance)doc.GetElement(new ElementId(16))).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void EachBoxKeepsOnlyItsOwnArraysWhenOneBoxsIdIsContainedInTheOthers()
+        {
+            // New elements are numbered from 160 on, so the new box's id starts with 16, the id of the box already placed.
+            string model = RevitRun.Model("junction.xml");
+            File.WriteAllText(model, File.ReadAllText(model).Replace("<model ", "<model nextId=\"160\" "));
+            Document doc;
+            Run(new AutoCreateCable(), model, Pick, out doc);
+            FamilyInstance placed = (FamilyInstance)RevitRun.Open(model).GetElement(new ElementId(16));
+            Assert.Empty(Links(placed));
+
+            Assert.Equal(Result.Succeeded, Run(new ConnectCableAndBox(), model, "13\n16\n", out doc));
+            doc = RevitRun.Open(model);
+            FamilyInstance added = Boxes(doc).Single(b => b.Id.IntegerValue != 16);
+            Assert.StartsWith("16", added.Id.ToString());
+            Assert.Equal(new[] { "13" }, Links((FamilyInstance)doc.GetElement(new ElementId(16))));
+            Assert.Equal(new[] { "14", "15" }, Links(added).OrderBy(v => v));
         }
 
         [Fact]
