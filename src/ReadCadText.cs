@@ -47,7 +47,16 @@ namespace PridaLor
             }
 
             // Starts the CAD text reader as a separate process and does not wait for it to exit.
-            Process.Start(@"D:\E_二次开发文件\RevitSdk_Study\CadReadTest\CadReadTest\bin\Debug\CadReadTest.exe");
+            // A reader that cannot be started fails the command with the reason as its message.
+            try
+            {
+                Process.Start(@"D:\E_二次开发文件\RevitSdk_Study\CadReadTest\CadReadTest\bin\Debug\CadReadTest.exe");
+            }
+            catch (Exception ex)
+            {
+                message = ex.Message;
+                return Result.Failed;
+            }
 
             return Result.Succeeded;
         }
@@ -110,11 +119,9 @@ namespace PridaLor
                     {
                         failuresAccessor.DeleteWarning(fma);
                     }
-
-
-                    // Any remaining item of warning severity is removed. Errors are left for Revit
+                    // Any other item of warning severity is removed. Errors are left for Revit
                     // to handle.
-                    if (fma.GetSeverity() == FailureSeverity.Warning)
+                    else if (fma.GetSeverity() == FailureSeverity.Warning)
                     {
                         failuresAccessor.DeleteWarning(fma);
                     }

@@ -65,11 +65,11 @@ namespace PridaLor
                                     // occurs partway through, the arrays read so far are still
                                     // returned after the message box.
                                     ret = new List<Pvp>();
-                                    // ChildNodes also contains comments and whitespace text nodes,
-                                    // so the count has to line up with the child positions. A
-                                    // count larger than the number of children makes Item return
-                                    // null, and the next SelectSingleNode throws.
-                                    XmlNodeList tnList = xmlNodeList.ChildNodes;
+                                    // Only the element children are taken, so comments between
+                                    // them are skipped. A count larger than the number of
+                                    // elements makes Item return null, and the next
+                                    // SelectSingleNode throws.
+                                    XmlNodeList tnList = xmlNodeList.SelectNodes("*");
                                     int n = Convert.ToInt32(s);
 
 
@@ -253,9 +253,9 @@ namespace PridaLor
                                 if (removeblank(s) != null && removeblank(s) != "")
                                 {
                                     ret = new List<PvpComponent>();
-                                    XmlNodeList tnList = xmlNodeList.ChildNodes;
-                                    // As with arrays, the count has to fit the child node
-                                    // positions, and extra children past the count are skipped.
+                                    XmlNodeList tnList = xmlNodeList.SelectNodes("*");
+                                    // As with arrays, only element children are taken, and extra
+                                    // elements past the count are skipped.
                                     int n = Convert.ToInt32(s);
 
                                     for (int i = 0; i < n; i++)

@@ -50,7 +50,8 @@ namespace PridaLor
                 #region 筛选出地形表面
                 FilteredElementCollector fltTopography = new FilteredElementCollector(document).OfClass(typeof(TopographySurface));
                 // The first topography whose 名称 parameter contains 地形 is taken. If none matches,
-                // CorrectTopoGraph keeps whatever value it held before.
+                // CorrectTopoGraph keeps whatever value it held before; with none ever found, the
+                // run stops with a message.
                 foreach (TopographySurface item in fltTopography)
                 {
 
@@ -60,6 +61,11 @@ namespace PridaLor
                         CorrectTopoGraph = item;
                         break;
                     }
+                }
+                if (CorrectTopoGraph == null)
+                {
+                    System.Windows.Forms.MessageBox.Show("请先创建名称含“地形”的地形表面，谢谢");
+                    return;
                 }
 
                 #endregion
@@ -103,10 +109,10 @@ namespace PridaLor
                     //将开始时间和结束时间转换为分钟进行获取Index
                     double startTiem = ((Convert.ToInt32(StartTime.Hour)) - 8) * 60 + Convert.ToInt32(StartTime.Minute);
                     double endTime = ((Convert.ToInt32(EndTime.Hour)) - 8) * 60 + Convert.ToInt32(EndTime.Minute);
-                    // Defaults used when no frame time equals the chosen start or end: frames 1
-                    // through 7.
+                    // Defaults used when no frame time equals the chosen start or end: the first
+                    // and the last frame.
                     int startInt = 1;
-                    int endInt = 7;
+                    int endInt = (int)sunAndShadowSettings.NumberOfFrames;
 
                     // Frames are 1-based, so the loop runs from 1 to NumberOfFrames inclusive. If
                     // several frames share a time, the last one wins.

@@ -29,8 +29,10 @@ namespace PridaLor.Tests
         public void ReadCadTextStartsTheReader()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Reader));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CadReadTest.exe"), Reader, true);
+            File.Delete(Reader);
             Autodesk.Revit.DB.Document doc;
+            Assert.Equal(Result.Failed, RevitRun.Execute(new ReadCadText(), RevitRun.Model("site.xml"), "", out doc));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CadReadTest.exe"), Reader, true);
             Assert.Equal(Result.Succeeded, RevitRun.Execute(new ReadCadText(), RevitRun.Model("site.xml"), "", out doc));
         }
     }
