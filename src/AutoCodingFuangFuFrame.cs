@@ -13,7 +13,8 @@ namespace PridaLor
     class AutoCodingFuangFuFrame : IExternalCommand
     {
         /// <summary>
-        /// Labels every panel family instance with its SydeTiaNumber on the first floor plan found.
+        /// Labels every panel family instance with its SydeTiaNumber on the first floor plan of a level at
+        /// elevation zero, or on the first floor plan found if no level is at zero.
         /// </summary>
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -42,7 +43,7 @@ namespace PridaLor
             }
 
             // Reuses a text type named "桩基坐标标注" if one exists. Otherwise it is duplicated from
-            // "2.5mm Arial"; if neither exists, typenote stays null.
+            // "2.5mm Arial", or from the first type if there is no "2.5mm Arial".
             foreach (TextNoteType fec in filter)
             {
                 if (fec.Name == "桩基坐标标注")
@@ -55,7 +56,7 @@ namespace PridaLor
             {
                 foreach (TextNoteType fec in filter)
                 {
-                    if (fec.Name == "2.5mm Arial")
+                    if (fec.Name == "2.5mm Arial" || !selectTextList.Contains("2.5mm Arial"))
                     {
                         Transaction tran = new Transaction(doc, "CreateTextNote");
                         tran.Start();
@@ -84,6 +85,7 @@ namespace PridaLor
             {
                 if (fec.ViewType == ViewType.FloorPlan)
                 {
+                    if (plan == null) plan = fec;
                     if (fec.GenLevel.Elevation == 0)
                     {
                         plan = fec;

@@ -40,12 +40,12 @@ namespace PridaLor
 
 
 			Document doc = commandData.Application.ActiveUIDocument.Document;
-			// All text notes in the document are deleted, not only panel labels, and before the
-			// view type is checked.
+			// The panel labels (text notes of the label type) are deleted, before the view type is
+			// checked.
 			FilteredElementCollector collector = new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.TextNote));
 			Transaction trans0 = new Transaction(doc, "DeleteNote");
 			trans0.Start();
-			doc.Delete(collector.ToElementIds());
+			doc.Delete(collector.Cast<TextNote>().Where(t => t.TextNoteType.Name.Contains("光伏标记字体")).Select(t => t.Id).ToList());
 			trans0.Commit();
 			if (doc.ActiveView.ViewType == ViewType.FloorPlan || doc.ActiveView.ViewType == ViewType.AreaPlan)
 			{
@@ -274,9 +274,11 @@ namespace PridaLor
                                 {
                                     Transaction trans5 = new Transaction(doc, "SetNoteNull");
                                     trans5.Start();
+									// A box with no rows clears the tags of the panels that no row links.
 									foreach (var SydeTia in List_AllSydeTia)
 									{
-										SydeTia.LookupParameter("标记").Set("");
+										if (!Enumerable.Range(1, xworkSheet.Dimension.Rows).Any(r => Convert.ToString(xworkSheet.Cells[r, 1].Value) == SydeTia.Id.ToString()))
+											SydeTia.LookupParameter("标记").Set("");
 									}
 
 
@@ -326,7 +328,7 @@ namespace PridaLor
 							ProcessTE = n;
 							break;
 						}
-						else if (n.Name.Contains("Arial"))
+						else if (n.Name.Contains("Arial") || ElementTE == null)
                         {
 							ElementTE = n;
 						}
@@ -335,8 +337,8 @@ namespace PridaLor
 							AddProcessFlag = false;
                         }
                     }
-                    // The label type is duplicated from the last type whose name contains "Arial";
-                    // if none exists this throws and the outer catch ends the command.
+                    // The label type is duplicated from the last type whose name contains "Arial",
+                    // or from the first type if none does.
                     if (AddProcessFlag == false)
                     {
 						Transaction tranAP = new Transaction(doc, "CopyTextNoteType");
@@ -360,8 +362,8 @@ namespace PridaLor
 						}
 					}
 
-					// Notes of the label type were already removed by the earlier delete of all
-					// text notes, so this list is normally empty.
+					// Notes of the label type were already removed by the earlier delete, so this
+					// list is normally empty.
 					if (CollectTN.Count > 0)
 					{
 						Transaction tran2 = new Transaction(doc, "DeleteTextNote");
@@ -399,8 +401,10 @@ namespace PridaLor
 
 					CreateTN.Commit();
 				}
-				catch
+				catch (Exception x)
                 {
+					message = x.Message;
+					return Result.Failed;
                 }
             }
             else

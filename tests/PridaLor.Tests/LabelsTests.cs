@@ -32,9 +32,26 @@ namespace PridaLor.Tests
             }
         }
 
-        static Result RunDoTheNote(out XElement model)
+        /// <summary>A fresh labels.xml, changed by edit.</summary>
+        static string Model(Action<XElement> edit)
         {
             string path = RevitRun.Model("labels.xml");
+            XElement model = XElement.Load(path);
+            edit(model);
+            model.Save(path);
+            return path;
+        }
+
+        /// <summary>labels.xml without "2.5mm Arial" (its only text type renamed) and with a user's note in the ground plan.</summary>
+        static void NoArialAndAUserNote(XElement model)
+        {
+            model.Elements("element").Single(e => (string)e.Attribute("id") == "5").SetAttributeValue("name", "仿宋");
+            model.Add(XElement.Parse("<element id=\"50\" class=\"TextNote\" type=\"5\" view=\"14\" point=\"0 9 0\" text=\"说明\" />"));
+        }
+
+        static Result RunDoTheNote(out XElement model, Action<XElement> edit = null)
+        {
+            string path = Model(edit ?? (m => { }));
             RevitRun.WhenShown<Form>(f => f.Close());   // MessageBox "find": the workbook is there
             Document doc;
             Result r = RevitRun.Execute(new DoTheNote(), path, "", out doc);
@@ -74,6 +91,38 @@ namespace PridaLor.Tests
             Assert.Equal("", Tag(model, 30));
             Assert.Equal("A101~02", Tag(model, 31));
             Assert.Equal(new[] { "A101~02", "B101" }, Notes(model).Select(n => (string)n.Attribute("text")).ToArray());
+        }
+
+        [Fact]
+        public void DoTheNoteKeepsOtherNotesAndBoxesTagsAndLabelsWithoutAnArialType()
+        {
+            // Box 12 (B1) has no rows: it clears only unlinked array 33, after box 2 has numbered its arrays.
+            WriteLinks(new[] { "31", "41", "2" }, new[] { "30", "40", "2" });
+            XElement model;
+            Assert.Equal(Result.Succeeded, RunDoTheNote(out model, NoArialAndAUserNote));
+
+            Assert.Equal("A101", Tag(model, 30));
+            Assert.Equal(new[] { "说明", "A101", "A102~03" }, Notes(model).Select(n => (string)n.Attribute("text")).ToArray());
+        }
+
+        [Fact]
+        public void DoTheNoteFailsOnALinkRowWithoutItsArray()
+        {
+            WriteLinks(new[] { "", "41", "2" });
+            XElement model;
+            Assert.Equal(Result.Failed, RunDoTheNote(out model));
+        }
+
+        [Fact]
+        public void AutoCodingFuangFuFrameNotesOnTheFirstFloorPlanWithoutALevelAtZeroOrAnArialType()
+        {
+            string path = Model(m => { NoArialAndAUserNote(m); m.Elements("element").Single(e => (string)e.Attribute("id") == "1").SetAttributeValue("elevation", "5"); });
+            Document doc;
+            Assert.Equal(Result.Succeeded, RevitRun.Execute(new AutoCodingFuangFuFrame(), path, "", out doc));
+
+            XElement[] notes = Notes(XElement.Load(path));
+            Assert.Equal(new[] { "说明", "S1", "S2", "S3" }, notes.Select(n => (string)n.Attribute("text")).ToArray());
+            Assert.Equal("3", (string)notes[1].Attribute("view"));
         }
 
         [Fact]
