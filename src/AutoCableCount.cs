@@ -19,8 +19,8 @@ namespace PridaLor
         public FamilyInstance NeedToCreateColObject;
 
         /// <summary>
-        /// Exports cables to the template and opens the saved copy; any failure is swallowed and
-        /// the command still reports success.
+        /// Exports cables to the template and opens the saved copy; a failure to export fails the
+        /// command with its message.
         /// </summary>
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -115,8 +115,14 @@ namespace PridaLor
                 // title up to the first '.'.
                 System.Diagnostics.Process.Start(codingfilepath + Revit_Document.Title.Split('.')[0] + "1kv电缆统计.xlsx");
             }
-            catch (Exception)
+            catch (System.ComponentModel.Win32Exception)
             {
+                // The list is saved; only opening it failed (no application for it).
+            }
+            catch (Exception ex)
+            {
+                message = ex.Message;
+                return Result.Failed;
             }
             return Result.Succeeded;
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -62,6 +63,52 @@ namespace PridaLor.Tests
                 // Off the legs down from the box and up to the inverter, the cable lies 0.8 m below the ground.
                 foreach (XYZ p in points.Where(p => Math.Abs(p.X - start.X) + Math.Abs(p.Y - start.Y) > 1e-9 && Math.Abs(p.X - end.X) + Math.Abs(p.Y - end.Y) > 1e-9))
                     Assert.Equal(0.005 * p.X - 0.8 / 0.3048, p.Z, 6);
+            }
+        }
+
+        /// <summary>Runs the command on models/cables.xml as edit changes it; the cables' family names.</summary>
+        static List<string> RunOn(Action<XElement> edit)
+        {
+            string model = RevitRun.Model("cables.xml");
+            XElement x = XElement.Load(model);
+            edit(x);
+            x.Save(model);
+            Document doc;
+            Assert.Equal(Result.Succeeded, RevitRun.Execute(new ModuleAutoCreateCable(), model, "10\n", out doc));
+            return new FilteredElementCollector(RevitRun.Open(model)).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .Select(i => i.Symbol.FamilyName).Where(n => n.StartsWith("Cable_")).ToList();
+        }
+
+        [Fact]
+        public void OnlyBoxesCodedWithTheInvertersNumberGetCablesAndBoxesWithAShortCodeAreSkipped()
+        {
+            List<string> cables = RunOn(x =>
+            {
+                XElement other = x.Elements().Single(e => (string)e.Attribute("id") == "19");
+                other.Element("p").Value = "11301";   // box 30 of inverter 11: "1130" holds "13"
+                XElement shortCode = new XElement(other);
+                shortCode.SetAttributeValue("id", "22");
+                shortCode.Element("p").Value = "13";
+                x.Add(shortCode);
+            });
+            Assert.Equal(8, cables.Count);
+            Assert.DoesNotContain("Cable_1130", cables);
+        }
+
+        [Fact]
+        public void AScratchFolderThatWasThereKeepsItsFilesAndOnlyTheCableFamiliesAreDeleted()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            Directory.CreateDirectory("D:/cables");
+            File.WriteAllText("D:/cables/notes.txt", "mine");
+            try
+            {
+                Assert.Equal(8, RunOn(x => { }).Count);
+                Assert.Equal(new[] { "notes.txt" }, Directory.GetFiles("D:/cables").Select(Path.GetFileName));
+            }
+            finally
+            {
+                Directory.Delete("D:/cables", true);
             }
         }
     }
