@@ -31,12 +31,10 @@ namespace PridaLor
                             // Row numbers depend on list order. A new row starts only when Y jumps
                             // by more than half of RowMinestDistance from the previous box, so
                             // RightDownList must already be sorted by Y. If it is unsorted, boxes
-                            // in one physical row can get several numbers.
-                            if (Math.Abs(mpv.MPVSLocation.Y - templocY) > RowMinestDistance / 2.0)
+                            // in one physical row can get several numbers. The first box always
+                            // starts row 1.
+                            if (num == 0 || Math.Abs(mpv.MPVSLocation.Y - templocY) > RowMinestDistance / 2.0)
                             {
-                                // templocY starts at 0, so the first box starts row 1 unless its Y
-                                // lies within half of RowMinestDistance of zero. In that case it
-                                // keeps row 0, and the loops from 1 to num never visit it.
                                 templocY = mpv.MPVSLocation.Y;
                                 num++;
                                 mpv.MPVSRowNumber = num;
@@ -409,7 +407,7 @@ namespace PridaLor
                                 }
                                 else
                                 {
-                                    XYZ loc = new XYZ(locationTry.X, MPVSLocation.Y, locationTry.Z);
+                                    XYZ loc = new XYZ(MPVSLocation.X, locationTry.Y, locationTry.Z);
                                     LineList.Add(loc);
                                     LineList.Add(MPVSLocation);
                                 }
@@ -460,7 +458,7 @@ namespace PridaLor
                                     // chain.
                                     if (Math.Abs(TempList[0].MPVSLocation.Y - MPVSLocation.Y) > RowDistance)
                                     {
-                                        foreach (MPVSClass mpv in RightUpList)
+                                        foreach (MPVSClass mpv in RightDownList)
                                         {
                                             if (mpv.MPVSRowNumber > i1 && mpv.IsTheHeadPvCombiner)
                                             {
@@ -526,14 +524,13 @@ namespace PridaLor
                                         {
                                             LineList.Add(new XYZ(lastLocation.X, loc1.Y, lastLocation.Z));
                                             // The step across onto the link is added only when the
-                                            // X gap is under 100. lastLocation still moves to the
-                                            // link either way, so the next segment starts from
-                                            // there.
+                                            // X gap is under 100. The next segment starts from the
+                                            // last point added.
                                             if (Math.Abs(lastLocation.X - loc1.X) < 100)
                                             {
                                                 LineList.Add(new XYZ(loc1.X, loc1.Y, lastLocation.Z));
                                             }
-                                            lastLocation = new XYZ(loc1.X, loc1.Y, lastLocation.Z);
+                                            lastLocation = LineList[LineList.Count - 1];
                                             
 
 
@@ -560,9 +557,7 @@ namespace PridaLor
 
 
 
-                                // Both branches join through (end X, inverter Y), so this cable
-                                // always finishes with a straight run along the inverter's X after
-                                // the Y change.
+                                // The closing dogleg bends as in the single-box case.
                                 if (Math.Abs(locationTry.X - MPVSLocation.X) > Math.Abs(locationTry.Y - MPVSLocation.Y))
                                 {
                                     XYZ loc = new XYZ(locationTry.X, MPVSLocation.Y, locationTry.Z);
@@ -571,7 +566,7 @@ namespace PridaLor
                                 }
                                 else
                                 {
-                                    XYZ loc = new XYZ(locationTry.X, MPVSLocation.Y, locationTry.Z);
+                                    XYZ loc = new XYZ(MPVSLocation.X, locationTry.Y, locationTry.Z);
                                     LineList.Add(loc);
                                     LineList.Add(MPVSLocation);
                                 }

@@ -25,19 +25,17 @@ namespace PridaLor
             // no modules no cable is drawn at all, even when combiner boxes exist.
             if (pvModules.Count > 0)
             {
-                // NowDepart starts at 0, so the first box opens row 1 unless its Y lies within
-                // RowMinestDistance / 2 of zero. In that case it keeps row number 0, which neither
-                // pass below visits.
+                // The first box always opens row 1.
                 double NowDepart = 0;
                 int NowRowNumer = 0;
                 // Grouping relies on LeftDownList already being ordered by Y. A box joins the
                 // current row when its Y is within RowMinestDistance / 2 of the previous box, not
                 // of the first box in the row. Example with RowMinestDistance 10: Y values 0.5, 3,
-                // 7, 20 give rows 1, 1, 1, 2 when NowDepart starts above 5, because each step of
-                // 2.5 to 4 stays under 5, while 7 to 20 does not.
+                // 7, 20 give rows 1, 1, 1, 2, because each step of 2.5 to 4 stays under 5, while 7
+                // to 20 does not.
                 foreach (MPVSClass m in LeftDownList)
                 {
-                    if (Math.Abs(m.MPVSLocation.Y - NowDepart) > RowMinestDistance / 2)
+                    if (NowRowNumer == 0 || Math.Abs(m.MPVSLocation.Y - NowDepart) > RowMinestDistance / 2.0)
                     {
                         // Only a gap larger than half the threshold starts a new row, so a slow
                         // drift in Y can chain many boxes into one row.
@@ -78,10 +76,7 @@ namespace PridaLor
                     if (NowRowMPVSClassList.Count > 1)
                     {
                         //找每一排最东端的汇流箱
-                        double MaxEast = 0;
-                        // MaxEast starts at 0, so a box is picked only when its X is positive. If
-                        // every box in the row has X at or below 0, MaxEastObject stays null and
-                        // the next statement throws.
+                        double MaxEast = double.MinValue;
                         MPVSClass MaxEastObject = null;
                         foreach (MPVSClass m in NowRowMPVSClassList)
                         {
@@ -173,8 +168,7 @@ namespace PridaLor
                                     foreach (MPVSClass m in LeftDownList)
                                     {
                                         // The fallback looks one row back (i - 1) for a head. For
-                                        // i equal to 1 this is row 0, which holds only boxes that
-                                        // were never given a positive row number.
+                                        // i equal to 1 this is row 0, which holds no box.
                                         if (m.MPVSRowNumber == i - 1 && m.IsTheHeadPvCombiner)
                                         {
                                             // The fixed 20 is a Y tolerance in internal model
@@ -443,9 +437,7 @@ namespace PridaLor
                                 List<MPVSClass> ConnectionMPVS = new List<MPVSClass>();
                                 double UP1 = NowRowMPVSClassList[j].MPVSLocation.Y;
                                 double Across = NowRowMPVSClassList[j].MPVSLocation.X;
-                                // The head's chain is searched in RightDownList, but the fallback
-                                // below searches LeftDownList.
-                                foreach (MPVSClass m in RightDownList)
+                                foreach (MPVSClass m in LeftDownList)
                                 {
                                     if (m.MPVSRowNumber > i && m.IsTheHeadPvCombiner)
                                     {
@@ -662,14 +654,13 @@ namespace PridaLor
                                             pointracks.Add(new XYZ(nn.X, NextPoint.Y, nn.Z));
                                             // The fixed 100 limits how far east a link point is
                                             // joined. Beyond that distance only the vertical move
-                                            // is added, but the cursor still jumps to the link
-                                            // point.
+                                            // is added, and the cursor stays on it.
                                             if (Math.Abs(nn.X - NextPoint.X) < 100)
                                             {
                                                 pointracks.Add(new XYZ(NextPoint.X, NextPoint.Y, nn.Z));
                                             }
 
-                                            nn = new XYZ(NextPoint.X, NextPoint.Y, nn.Z);
+                                            nn = pointracks[pointracks.Count - 1];
                                         }
                                         if (nn.X > NextPoint.X)
                                         {

@@ -66,8 +66,8 @@ namespace PridaLor.Tests
             }
         }
 
-        /// <summary>Runs the command on models/cables.xml as edit changes it; the cables' family names.</summary>
-        static List<string> RunOn(Action<XElement> edit)
+        /// <summary>Runs the command on models/cables.xml as edit changes it; the cables left, by family name.</summary>
+        static Dictionary<string, FamilyInstance> RunOn(Action<XElement> edit)
         {
             string model = RevitRun.Model("cables.xml");
             XElement x = XElement.Load(model);
@@ -76,13 +76,13 @@ namespace PridaLor.Tests
             Document doc;
             Assert.Equal(Result.Succeeded, RevitRun.Execute(new ModuleAutoCreateCable(), model, "10\n", out doc));
             return new FilteredElementCollector(RevitRun.Open(model)).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                .Select(i => i.Symbol.FamilyName).Where(n => n.StartsWith("Cable_")).ToList();
+                .Where(i => i.Symbol.FamilyName.StartsWith("Cable_")).ToDictionary(i => i.Symbol.FamilyName);
         }
 
         [Fact]
         public void OnlyBoxesCodedWithTheInvertersNumberGetCablesAndBoxesWithAShortCodeAreSkipped()
         {
-            List<string> cables = RunOn(x =>
+            var cables = RunOn(x =>
             {
                 XElement other = x.Elements().Single(e => (string)e.Attribute("id") == "19");
                 other.Element("p").Value = "11301";   // box 30 of inverter 11: "1130" holds "13"
@@ -92,7 +92,7 @@ namespace PridaLor.Tests
                 x.Add(shortCode);
             });
             Assert.Equal(8, cables.Count);
-            Assert.DoesNotContain("Cable_1130", cables);
+            Assert.DoesNotContain("Cable_1130", cables.Keys);
         }
 
         [Fact]
@@ -110,6 +110,40 @@ namespace PridaLor.Tests
             {
                 Directory.Delete("D:/cables", true);
             }
+        }
+
+        /// <summary>Runs the command on a copy of the model whose boxes, by 编号, stand at the given plan points; an unknown 编号 adds a box.</summary>
+        static Dictionary<string, FamilyInstance> RunWithBoxes(params (string code, double x, double y)[] boxes) => RunOn(root =>
+        {
+            foreach (var (code, x, y) in boxes)
+            {
+                XElement box = root.Elements("element").FirstOrDefault(e => (string)e.Element("p") == code);
+                if (box == null)
+                {
+                    root.Add(box = new XElement(root.Elements("element").First(e => (string)e.Element("p") == "13011")));
+                    box.SetAttributeValue("id", 100 + root.Elements().Count());
+                    box.Element("p").Value = code;
+                }
+                box.Element("location").SetAttributeValue("point", x + " " + y + " 0");
+            }
+        });
+
+        [Fact]
+        public void ALowerRightBoxNearTheInvertersYGetsItsCable()
+        {
+            // The only box right of and below the inverter lies 10 feet below it: it still opens a row.
+            Assert.Contains("Cable_1304", RunWithBoxes(("13041", 80, -10)).Keys);
+        }
+
+        [Fact]
+        public void ABoxBesideItsRowsLeadFollowsTheLeadsLinksWithOnlyStraightRuns()
+        {
+            // Below right of the inverter: a row of 13041 and its lead 13091 (the smaller X), then the leads 13101, 150 feet
+            // east of 13091, and 13111.
+            var cables = RunWithBoxes(("13041", 120, -305), ("13091", 50, -295), ("13101", 200, -200), ("13111", 140, -100));
+            IList<XYZ> points = Curve(cables["Cable_1304"]).Tessellate();
+            for (int i = 1; i < points.Count; i++)
+                Assert.True(Math.Abs(points[i].X - points[i - 1].X) < 1e-6 || Math.Abs(points[i].Y - points[i - 1].Y) < 1e-6, points[i - 1] + " to " + points[i]);
         }
     }
 }
