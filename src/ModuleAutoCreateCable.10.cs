@@ -232,9 +232,8 @@ namespace PridaLor
                                 RoutingXyz.Add(MPVSLocation);
                             } 
                             #endregion
-                            // The single-combiner branch names the file with Substring(0,4), while
-                            // the other branches use Substring(1,4). Codes shorter than 4 or 5
-                            // characters throw.
+                            // Every branch names the file from the box code, characters 0-3 of
+                            // 编号. Codes shorter than 4 characters throw.
                             string rfatemp = "Cable_" + interList[0].MPVSCode.Substring(0, 4);
                             // CaculateDepth gives the depth-adjusted points that CreateRfaLine
                             // joins to the raw route ends.
@@ -347,7 +346,7 @@ namespace PridaLor
                                     RoutingXyz.Add(MPVSLocation);
                                 }
 
-                                string rfatemp = "Cable_" + interList[j].MPVSCode.Substring(1, 4);
+                                string rfatemp = "Cable_" + interList[j].MPVSCode.Substring(0, 4);
                                 List<XYZ> p = CaculateDepth(Revit_Doc, RoutingXyz, CableDepth, MinestDistance);
                                 CreateRfaLine(Revit_Doc, rfatemp, RoutingXyz, p);
 
@@ -475,7 +474,7 @@ namespace PridaLor
                                     RoutingXyz.Add(centerPoint);
                                     RoutingXyz.Add(MPVSLocation);
                                 }
-                                string rfatemp = "Cable_" + interList[j].MPVSCode.Substring(1, 4);
+                                string rfatemp = "Cable_" + interList[j].MPVSCode.Substring(0, 4);
                                 List<XYZ> p = CaculateDepth(Revit_Doc, RoutingXyz, CableDepth, MinestDistance);
                                 CreateRfaLine(Revit_Doc, rfatemp, RoutingXyz, p);
 

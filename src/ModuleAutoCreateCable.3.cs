@@ -550,7 +550,7 @@ namespace PridaLor
                                     pointracks.Add(last);
                                     pointracks.Add(MPVSLocation);
                                 }
-                                string parraName = "Cable_" + NowRowMPVSClassList[j].MPVSCode.Substring(1, 4);
+                                string parraName = "Cable_" + NowRowMPVSClassList[j].MPVSCode.Substring(0, 4);
                                 List<XYZ> tpointracks = CaculateDepth(Revit_Doc, pointracks, CableDepth, MinestDistance);
                                 CreateRfaLine(Revit_Doc, parraName, pointracks, tpointracks);
                             }
@@ -691,9 +691,7 @@ namespace PridaLor
                                     pointracks.Add(last);
                                     pointracks.Add(MPVSLocation);
                                 }
-                                // Substring(1, 4) requires MPVSCode to be at least 5 characters
-                                // long.
-                                string parraName = "Cable_" + NowRowMPVSClassList[j].MPVSCode.Substring(1, 4);
+                                string parraName = "Cable_" + NowRowMPVSClassList[j].MPVSCode.Substring(0, 4);
                                 List<XYZ> tpointracks = CaculateDepth(Revit_Doc, pointracks, CableDepth, MinestDistance);
                                 CreateRfaLine(Revit_Doc, parraName, pointracks, tpointracks);
                             }

@@ -711,7 +711,7 @@ namespace PridaLor
                             }
                             // The name uses four characters of the code starting at index 1.
                             // Substring throws if MPVSCode is shorter than 5 characters.
-                            string name = "Cable_" + itemptr.MPVSCode.Substring(1, 4);
+                            string name = "Cable_" + itemptr.MPVSCode.Substring(0, 4);
                             // Each box's cable is given burial depth and drawn on its own. Boxes
                             // in the same row therefore get separate cables that can overlap along
                             // the shared head path.

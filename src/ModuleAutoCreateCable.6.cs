@@ -659,7 +659,7 @@ namespace PridaLor
                             // This name takes four characters starting at the second, so MPVSCode
                             // must have at least 5 characters or Substring throws. Combiners whose
                             // codes share those characters get the same cable name.
-                            string mycable = "Cable_" + AllPvMPVSinthisRow[j].MPVSCode.Substring(1, 4);
+                            string mycable = "Cable_" + AllPvMPVSinthisRow[j].MPVSCode.Substring(0, 4);
                             List<XYZ> cablelineandfinallydepth = CaculateDepth(Revit_Doc, cablelines, CableDepth, MinestDistance);
                             CreateRfaLine(Revit_Doc, mycable, cablelines, cablelineandfinallydepth);
                             #endregion

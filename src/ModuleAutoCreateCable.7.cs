@@ -926,7 +926,7 @@ namespace PridaLor
                         // This name takes four characters starting at index 1, unlike the
                         // single-string case. MPVSCode must therefore be at least 5 characters
                         // long, or Substring throws.
-                        string QuZhongDaoWeiZhi1 = "Cable_" + aimclass[i].MPVSCode.Substring(1, 4);
+                        string QuZhongDaoWeiZhi1 = "Cable_" + aimclass[i].MPVSCode.Substring(0, 4);
 
                         List<XYZ> Pointlist3_1 = new List<XYZ>();
 

@@ -354,7 +354,7 @@ namespace PridaLor
                                 }
                                 // This uses four characters starting at index 1, so MPVSCode must
                                 // have at least five characters here.
-                                string templetname = "Cable_" + temlist[tem].MPVSCode.Substring(1, 4);
+                                string templetname = "Cable_" + temlist[tem].MPVSCode.Substring(0, 4);
                                 List<XYZ> templistb = CaculateDepth(Revit_Doc, templist, CableDepth, MinestDistance);
                                 
                                 CreateRfaLine(Revit_Doc, templetname, templist, templistb);
@@ -485,7 +485,7 @@ namespace PridaLor
                                     templist.Add(MPVSLocation);
 
                                 }
-                                string templetname = "Cable_" + temlist[tem].MPVSCode.Substring(1, 4);
+                                string templetname = "Cable_" + temlist[tem].MPVSCode.Substring(0, 4);
                                 List<XYZ> templistb = CaculateDepth(Revit_Doc, templist, CableDepth, MinestDistance);
                                 CreateRfaLine(Revit_Doc, templetname, templist, templistb);
                             }

@@ -52,9 +52,9 @@ namespace PridaLor.Tests
         {
             Document doc;
             var cables = Run(out doc);
-            // Rows of two boxes left of the inverter (1301/1302 below, 1307/1308 above) name their cables from
-            // characters 1-4 of 编号; single rows, and rows right of the inverter, from characters 0-3.
-            Assert.Equal(new[] { "Cable_1303", "Cable_1304", "Cable_1305", "Cable_1306", "Cable_3011", "Cable_3021", "Cable_3071", "Cable_3081" },
+            // Every cable is named from characters 0-3 of its box's 编号, in rows of two boxes left of the
+            // inverter (1301/1302 below, 1307/1308 above) as in single rows.
+            Assert.Equal(new[] { "Cable_1301", "Cable_1302", "Cable_1303", "Cable_1304", "Cable_1305", "Cable_1306", "Cable_1307", "Cable_1308" },
                 cables.Keys.OrderBy(n => n, StringComparer.Ordinal));
             foreach (FamilyInstance cable in cables.Values)
             {
