@@ -781,9 +781,7 @@ namespace PridaLor
                             for (int Number3 = list_Cable3.Count - 1; Number3 >= 0; Number3--)
                             {
                                 // At index 0, points at 0.5, 0.9 and 0.95 from list_Cable3[1]
-                                // toward list_Cable3[0] come before list_Cable3[0] itself. Index 0
-                                // also falls into the else branch below, so it is added a second
-                                // time when Count - 2 is not 0.
+                                // toward list_Cable3[0] come before list_Cable3[0] itself.
                                 if (Number3 == 0)
                                 {
                                     Transaction transCableChange_3 = new Transaction(doc, "ts");
@@ -797,7 +795,7 @@ namespace PridaLor
                                 }
                                 // At Count - 2, the point is followed by points at 0.08, 0.15,
                                 // 0.525 and 0.75 toward list_Cable3[1].
-                                if (Number3 == list_Cable3.Count - 2)
+                                else if (Number3 == list_Cable3.Count - 2)
                                 {
                                     list_Cable4.Add(list_Cable3[Number3]);
                                     Transaction transCableChange_2 = new Transaction(doc, "ts");
@@ -918,7 +916,7 @@ namespace PridaLor
                                     transCableChange_3.Commit();
                                     list_Cable4.Add(list_Cable3[Number3]);
                                 }
-                                if (Number3 == 1)
+                                else if (Number3 == 1)
                                 {
                                     list_Cable4.Add(list_Cable3[Number3]);
                                     Transaction transCableChange_2 = new Transaction(doc, "ts");

@@ -715,9 +715,8 @@ namespace PridaLor
                                 }
                             }
                             // DShapeH is taken in reverse, with interpolated points added at index
-                            // Count-2 and at index 0. The interpolation at 636 reads DShapeH[1],
-                            // so this list needs at least two points. Some points are added twice
-                            // on purpose to keep the spline tight at the corners.
+                            // Count-2 and at index 0. The interpolation at index 0 reads DShapeH[1],
+                            // so this list needs at least two points.
                             for (int nn = DShapeH.Count - 1; nn >= 0; nn--)
                             {
 
@@ -736,7 +735,7 @@ namespace PridaLor
                                         totalDShape.Add(DShapeH[nn]);
                                     }
                                 }
-                                if (nn == DShapeH.Count - 2)
+                                else if (nn == DShapeH.Count - 2)
                                 {
                                     totalDShape.Add(DShapeH[nn]);
                                     using (Transaction temptr = new Transaction(doc, "ts"))
@@ -893,7 +892,7 @@ namespace PridaLor
                                         totalDShape.Add(DShapeH[nn]);
                                     }
                                 }
-                                if (nn == 1)
+                                else if (nn == 1)
                                 {
                                     totalDShape.Add(DShapeH[nn]);
                                     using (Transaction temptr = new Transaction(doc, "ts"))

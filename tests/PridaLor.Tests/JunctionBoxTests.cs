@@ -51,11 +51,10 @@ namespace PridaLor.Tests
 
         static string Param(Element e, string name) => e.LookupParameter(name).AsValueString();
 
-        /// <summary>The route's points, runs of one point taken once, are all different: the cable never turns back to a point it has left.</summary>
+        /// <summary>The route's points are all different: the cable neither repeats a point nor turns back to a point it has left.</summary>
         static void AssertRunsWithoutTurningBack(FlexDuct cable)
         {
-            IList<XYZ> points = ((Curve)cable.get_Geometry(new Options()).Single()).Tessellate();
-            List<XYZ> route = points.Where((p, i) => i == 0 || !p.IsAlmostEqualTo(points[i - 1])).ToList();
+            IList<XYZ> route = ((Curve)cable.get_Geometry(new Options()).Single()).Tessellate();
             for (int i = 0; i < route.Count; i++)
                 for (int j = i + 1; j < route.Count; j++)
                     Assert.False(route[i].IsAlmostEqualTo(route[j]), "cable " + cable.Id + " comes back to point " + i + " at point " + j);
@@ -152,12 +151,15 @@ namespace PridaLor.Tests
         public void ConnectCableAndBoxOnTheProjectsFirstUseCablesEveryArray()
         {
             // The workbook is copied from the header-only template: no rows to read the array's row count from.
+            // Box 16 is moved to x 30, so array 13 lies left of it and array 15 right of it.
             string model = RevitRun.Model("junction.xml");
+            File.WriteAllText(model, File.ReadAllText(model).Replace("\"70 20 0\"", "\"30 20 0\""));
             Document doc;
             Assert.Equal(Result.Succeeded, Run(new ConnectCableAndBox(), model, "13 15\n16\n", out doc));
 
             doc = RevitRun.Open(model);
             Assert.Equal(new[] { "13", "15" }, Cables(doc).Select(c => c.LookupParameter("连接光伏板").AsString()).OrderBy(v => v));
+            Assert.All(Cables(doc), AssertRunsWithoutTurningBack);
             Assert.Equal(Cables(doc).Select(c => new[] { c.LookupParameter("连接光伏板").AsString(), c.Id.ToString(), "16" }).OrderBy(r => r[0]), Rows().OrderBy(r => r[0]));
             Assert.Equal(new[] { "13", "15" }, Links((FamilyInstance)doc.GetElement(new ElementId(16))).OrderBy(v => v));
         }
