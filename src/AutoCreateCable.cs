@@ -171,7 +171,7 @@ namespace PridaLor
                             }
                         }
                     }
-                    ElementClassFilter mepSytemFilter = new ElementClassFilter(typeof(MEPSystemType));
+                    ElementClassFilter mepSytemFilter = new ElementClassFilter(typeof(MechanicalSystemType));
                     FilteredElementCollector mepSytemAllTypes = new FilteredElementCollector(doc);
                     IEnumerable<Element> resultMepSystem = mepSytemAllTypes.WherePasses(mepSytemFilter);
                     foreach (MEPSystemType mepsystemtype in resultMepSystem)
@@ -183,8 +183,8 @@ namespace PridaLor
                             break;
                         }
                     }
-                    // If no "电缆敷设" system type exists, the first system type found is duplicated
-                    // under that name.
+                    // If no "电缆敷设" system type exists, the first duct system type found is
+                    // duplicated under that name.
                     if (mepsystemtypeNew == null)
                     {
                         foreach (MEPSystemType mepsystemtype in resultMepSystem)

@@ -157,7 +157,7 @@ namespace PridaLor
                     }
                 }
                 //find a mep
-                ElementClassFilter MEPelementClassFilter = new ElementClassFilter(typeof(MEPSystemType));
+                ElementClassFilter MEPelementClassFilter = new ElementClassFilter(typeof(MechanicalSystemType));
                 //filter the collector 按管道类型过滤
                 FilteredElementCollector MEPTelementCollector = new FilteredElementCollector(doc);
                 FilteredElementCollector MEPTelementS = MEPTelementCollector.WherePasses(MEPelementClassFilter);
@@ -172,8 +172,8 @@ namespace PridaLor
                 }
                 if (MST==null)
                 {
-                    // Duplicates the first MEPSystemType the collector returns, whatever its kind,
-                    // under the name "电缆敷设".
+                    // Duplicates the first duct system type the collector returns under the name
+                    // "电缆敷设".
                     foreach (MEPSystemType mepeagle in MEPTelementS)
                     {
                        

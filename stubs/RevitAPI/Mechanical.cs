@@ -1,5 +1,5 @@
 // Stand-in for Revit's API (Autodesk.Revit.DB.Mechanical and MEPSystemType): flex ducts (the cables) laid
-// through points, their types and system types.
+// through points, their types and duct system types.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Mechanical
 {
     public class FlexDuctType : ElementType { }
+    public class MechanicalSystemType : MEPSystemType { }
 
     /// <summary>A flex duct through its points; its length (长度) is measured along them, its diameter is 直径.</summary>
     public class FlexDuct : Element
@@ -22,7 +23,7 @@ namespace Autodesk.Revit.DB.Mechanical
         public static FlexDuct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId,
             XYZ startTangent, XYZ endTangent, IList<XYZ> points)
         {
-            if (!(document.GetElement(systemTypeId) is MEPSystemType) || !(document.GetElement(ductTypeId) is FlexDuctType) || points.Count < 2)
+            if (!(document.GetElement(systemTypeId) is MechanicalSystemType) || !(document.GetElement(ductTypeId) is FlexDuctType) || points.Count < 2)
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The system type, the duct type or the points are not valid.");
             var d = new FlexDuct { typeId = ductTypeId, points = points.ToList() };
             document.AddElement(d);

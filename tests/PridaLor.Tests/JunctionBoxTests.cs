@@ -151,9 +151,11 @@ namespace PridaLor.Tests
         public void ConnectCableAndBoxOnTheProjectsFirstUseCablesEveryArray()
         {
             // The workbook is copied from the header-only template: no rows to read the array's row count from.
-            // Box 16 is moved to x 30, so array 13 lies left of it and array 15 right of it.
+            // Box 16 is moved to x 30, so array 13 lies left of it and array 15 right of it. A piping system type
+            // comes before the duct system type 送风.
             string model = RevitRun.Model("junction.xml");
-            File.WriteAllText(model, File.ReadAllText(model).Replace("\"70 20 0\"", "\"30 20 0\""));
+            File.WriteAllText(model, File.ReadAllText(model).Replace("\"70 20 0\"", "\"30 20 0\"").Replace("<element id=\"11\" class=\"MechanicalSystemType\"",
+                "<element id=\"11\" class=\"MEPSystemType\" name=\"家用冷水\" /><element id=\"18\" class=\"MechanicalSystemType\""));
             Document doc;
             Assert.Equal(Result.Succeeded, Run(new ConnectCableAndBox(), model, "13 15\n16\n", out doc));
 
