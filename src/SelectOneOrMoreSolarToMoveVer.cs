@@ -50,6 +50,7 @@ namespace PridaLor
             addrecoder.Do();
             //从应用程序界面中获得Document对象，Document对象包含了Project中所有的数据
             Autodesk.Revit.DB.Document doc = commandData.Application.ActiveUIDocument.Document;
+            if (!(doc.ActiveView is View3D)) { message = "请选择一个三维视图"; return Result.Failed; }
 
             //从应用程序界面中获取
             Autodesk.Revit.UI.Selection.Selection selection = commandData.Application.ActiveUIDocument.Selection;
@@ -105,7 +106,8 @@ namespace PridaLor
             }
 
             // Only the first surface whose "名称" contains "地形" is used for all terrain hits. If no
-            // surface matches, this index throws before any shape is touched.
+            // surface matches, the command fails before any shape is touched.
+            if (ListTopgraph.Count == 0) { message = "请先创建名称含“地形”的地形表面，谢谢"; return Result.Failed; }
             CorrectTopoGraph = ListTopgraph[0];
 
             #endregion
@@ -240,11 +242,17 @@ namespace PridaLor
                         distanceZong = Convert.ToDouble((modulename.Split('_')[1]));
 
                         ///获得观测点列表
-                        List<XYZ> ListFour = GetPointXyzs(Direction, doc, activeview, distance, distanceZong, anglevalue);
+                        List<XYZ> ListFour;
+                        try { ListFour = GetPointXyzs(Direction, doc, activeview, distance, distanceZong, anglevalue); }
+                        catch (InvalidOperationException ex) { message = ex.Message; return Result.Failed; }
 
                         //绘制块状，绘制一个模块
 
-                        DrawDirectShap(doc, ListFour, materials1[0], "test", modulename);
+                        if (!DrawDirectShap(doc, ListFour, materials1[0], "test", modulename))
+                        {
+                            message = "光伏方阵创建失败";
+                            return Result.Failed;
+                        }
                         OldCenter = Direction;
                     
                 }
@@ -358,7 +366,7 @@ namespace PridaLor
         /// <param name="RevitDoc"></param>
         /// <param name="faces"></param>
         /// <param name="materials1"></param>
-        private static void DrawDirectShap(Document RevitDoc, List<XYZ> faces, Material materials1, string name,string MoudleName)
+        private static bool DrawDirectShap(Document RevitDoc, List<XYZ> faces, Material materials1, string name,string MoudleName)
         {
             Transaction trans = new Autodesk.Revit.DB.Transaction(RevitDoc, "asdas");
 
@@ -391,7 +399,8 @@ namespace PridaLor
             }
             catch (Exception ex)
             {
-
+                trans.RollBack();
+                return false;
             }
 
             builder.CloseConnectedFaceSet();
@@ -411,7 +420,8 @@ namespace PridaLor
             }
             catch (Exception ex)
             {
-
+                trans.RollBack();
+                return false;
             }
 
             builder1.CloseConnectedFaceSet();
@@ -432,8 +442,9 @@ namespace PridaLor
             {
                 MessageBox.Show(y.ToString() + ex.ToString());
                 trans.RollBack();
+                return false;
             }
-
+            return true;
 
         }
 
@@ -504,7 +515,7 @@ namespace PridaLor
 
         public XYZ DrawElvationPoint(Document doc, XYZ point, XYZ sundirection, View3D activeview)
         {
-            XYZ rayDirection = new XYZ(0, 0, 0);
+            XYZ rayDirection = null;
             XYZ rayOrigin = sundirection;
             ElementClassFilter OpeningsFilter = new ElementClassFilter(typeof(TopographySurface));
 
@@ -514,7 +525,7 @@ namespace PridaLor
 
 
                 // The origin is raised a further 999999 feet so the ray starts above any terrain.
-                // A miss returns (0,0,0) plus nothing, so the corner falls at the origin.
+                // A miss throws below, so no corner falls at the origin.
                 ReferenceWithContext referenceclosest = referenceIntsec.FindNearest(point + new XYZ(0, 0, 999999), rayOrigin.Normalize());
                 //判断选择的所有交点是否是地形表面对象。
                 if (null != referenceclosest)
@@ -540,6 +551,7 @@ namespace PridaLor
             {
 
             }
+            if (rayDirection == null) throw new InvalidOperationException("光伏方阵超出地形表面");
 
             return rayDirection;
         }

@@ -25,6 +25,7 @@ namespace PridaLor
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             Document m_doc = commandData.Application.ActiveUIDocument.Document;
+            if (!(m_doc.ActiveView is View3D)) { message = "请选择一个三维视图"; return Result.Failed; }
             FilteredElementCollector topGraHps = new FilteredElementCollector(m_doc).OfClass(typeof(TopographySurface));
             List<TopographySurface> topographySurfaces = new List<TopographySurface>();
             foreach (TopographySurface e in topGraHps)
@@ -35,13 +36,14 @@ namespace PridaLor
                     topographySurfaces.Add(e);
                 }
             }
-            // Uses the first topography surface whose 名称 parameter contains 地形. At least one must
-            // exist, or the index throws before any dialog opens.
+            // Uses the first topography surface whose 名称 parameter contains 地形. Without one the
+            // command fails before any dialog opens.
+            if (topographySurfaces.Count == 0) { message = "请先创建名称含“地形”的地形表面，谢谢"; return Result.Failed; }
             CorrectTopoGraph = topographySurfaces[0];
 
             SydeTiaBanSettingWindow mySettingWindow = new SydeTiaBanSettingWindow();
             mySettingWindow.AreaSquare = 929.03;
-            mySettingWindow.ShowDialog();
+            if (mySettingWindow.ShowDialog() != DialogResult.OK) return Result.Cancelled;
             double angle = mySettingWindow.SydeTiaBanAngle;
             double angle1 = mySettingWindow.SydeTiaBanAngle;
             double ShadowOffest = mySettingWindow.ShadowOffestDistance;
@@ -177,7 +179,7 @@ namespace PridaLor
             TessellatedShapeBuilder builder = new TessellatedShapeBuilder();
 
             // Each triangle is built in its own builder and appended separately. A failed face
-            // therefore leaves only that triangle empty.
+            // rolls the shape back and is reported by the caller.
             builder.OpenConnectedFaceSet(true);
             int i = 0;
 
@@ -188,7 +190,8 @@ namespace PridaLor
             }
             catch (Exception ex)
             {
-
+                transaction.RollBack();
+                throw;
             }
             builder.CloseConnectedFaceSet();
             builder.Build();
@@ -203,17 +206,18 @@ namespace PridaLor
             }
             catch (Exception ex)
             {
-
+                transaction.RollBack();
+                throw;
             }
             builder1.CloseConnectedFaceSet();
             builder1.Build();
             ds.AppendShape(builder1.GetBuildResult().GetGeometricalObjects());
-            // This stores the width_height key in feet, for example "33.55_6.5".
-            ds.LookupParameter("安装").Set(MoudleName);
-            // Only the naming and the commit are guarded. A failure here rolls back the whole
+            // The key, the naming and the commit are guarded. A failure here rolls back the whole
             // shape.
             try
             {
+                // This stores the width_height key in feet, for example "33.55_6.5".
+                ds.LookupParameter("安装").Set(MoudleName);
                 IList<GeometryObject> aaa = new List<GeometryObject>();
                 ds.Name = "光伏方阵_" + name;
                 transaction.Commit();
@@ -269,7 +273,7 @@ namespace PridaLor
 
         public XYZ DrawElvationPoint(Document doc, XYZ point, XYZ sundirection, View3D activeview)
         {
-            XYZ retval = new XYZ(0, 0, 0);
+            XYZ retval = null;
 
             XYZ rayDirection = sundirection;
             ElementClassFilter filter = new ElementClassFilter(typeof(TopographySurface));
@@ -290,8 +294,7 @@ namespace PridaLor
                     {
                         Reference reference = referenceWithContext.GetReference();
                         XYZ intersection = reference.GlobalPoint;
-                        // The mounting height is added to every hit. A miss returns (0,0,0) with
-                        // no height added.
+                        // The mounting height is added to every hit. A miss throws below.
                         retval = intersection + new XYZ(0, 0, pvModuleElvation);
                     }
                     catch (Exception e)
@@ -306,6 +309,7 @@ namespace PridaLor
             {
 
             }
+            if (retval == null) throw new InvalidOperationException("光伏方阵超出地形表面");
 
             return retval;
         }

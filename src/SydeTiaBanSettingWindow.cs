@@ -5,7 +5,8 @@ namespace PridaLor
 {
     /// <summary>
     /// Asks for one fixed-tilt array: the panel size, the rows and the panels per row, the tilt and
-    /// the spacings. The caller reads the values from the boxes after the form closes.
+    /// the spacings. The caller reads the values from the boxes after the form closes; ShowDialog
+    /// returns OK only when 确定 was clicked.
     /// </summary>
     public partial class SydeTiaBanSettingWindow : Form
     {
@@ -51,6 +52,7 @@ namespace PridaLor
 
         private void button_MakeSure_Click(object sender, EventArgs e)
         {
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
     }

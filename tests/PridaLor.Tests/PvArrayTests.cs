@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -32,6 +33,55 @@ namespace PridaLor.Tests
         }
 
         static void Click(Form f, string button) => ((Button)f.Controls[button]).PerformClick();
+
+        /// <summary>A copy of the model, made to show a floor plan, to name no topography 地形, or to lack the 安装 binding.</summary>
+        static string Model(string name, string edit)
+        {
+            string path = RevitRun.Model(name);
+            XElement m = XElement.Load(path);
+            if (edit == "plan") { m.Add(XElement.Parse("<element id=\"20\" class=\"ViewPlan\" name=\"p\" viewType=\"FloorPlan\" level=\"1\" />")); m.SetAttributeValue("activeView", 20); }
+            if (edit == "noTopo") foreach (var p in m.Descendants("p").Where(p => (string)p.Attribute("n") == "名称")) p.Value = "草地";
+            if (edit == "noKey") m.Element("binding").Remove();
+            m.Save(path);
+            return path;
+        }
+
+        /// <summary>Runs the command, answering each form that opens (a message box is closed unless answer takes it).</summary>
+        static Result Run(IExternalCommand command, string path, string picks, Func<Form, bool> answer, out Document doc)
+        {
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f.Visible).ToList()) if (!answer(f)) f.Close(); };
+                timer.Start();
+                return RevitRun.Execute(command, path, picks, out doc);
+            }
+        }
+
+        [Theory]
+        [InlineData("plan", false, "50 40 0", Result.Failed)]
+        [InlineData("noTopo", false, "50 40 0", Result.Failed)]
+        [InlineData("", false, "50 40 0", Result.Cancelled)]       // the settings dialog closed
+        [InlineData("", true, "290 40 0", Result.Succeeded)]        // the array's right edge is off the terrain: reported
+        [InlineData("noKey", true, "50 40 0", Result.Succeeded)]    // no 安装 parameter: reported and rolled back
+        public void SinglePvModuleDrawsNothingWhenItCannotDrawTheArray(string edit, bool confirm, string pick, Result expected)
+        {
+            Document doc;
+            Assert.Equal(expected, Run(new SinglePvModule(), Model("site.xml", edit), pick + "\n",
+                f => { if (!confirm || !(f is SydeTiaBanSettingWindow)) return false; Click(f, "button_MakeSure"); return true; }, out doc));
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)));
+        }
+
+        [Theory]
+        [InlineData("plan", "3000")]
+        [InlineData("noTopo", "3000")]
+        [InlineData("", "1000000")]    // moved off the terrain
+        public void MoveFailsAndKeepsTheArrayWhenItCannotRedrawIt(string edit, string mm)
+        {
+            Document doc;
+            Assert.Equal(Result.Failed, Run(new SelectOneOrMoreSolarToMoveVer(), Model("pvarray.xml", edit), "6\n",
+                f => { var m = f as MoveParameterInput; if (m != null) { m.textBox_NeedToMove.Text = mm; Click(f, "button_MakeSure"); } return m != null; }, out doc));
+            Assert.Equal(6, Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(DirectShape))).Id.IntegerValue);
+        }
 
         [Fact]
         public void SinglePvModuleDrawsTheArrayOnTheTerrainBelowThePickedPoint()
