@@ -62,17 +62,18 @@ namespace PridaLor
 
         private void button_MakeSure_Click(object sender, EventArgs e)
         {
-            CopyCount = Convert.ToDouble(this.textBox_CopyCount.Text);
+            // Empty or non-numeric text keeps the dialog open, before the settings file is touched.
+            if (!double.TryParse(this.textBox_CopyCount.Text, out CopyCount)) return;
             if (textBox_UserDistance.Text == "0")
             {
-                CopyDistance = Convert.ToDouble(this.comboBox_CopyDistance.Text);
+                if (!double.TryParse(this.comboBox_CopyDistance.Text, out CopyDistance)) return;
                 MessageBox.Show(CopyDistance.ToString());
             }
             if (textBox_UserDistance.Text != "0")
             {
-                CopyDistance = Convert.ToDouble(this.textBox_UserDistance.Text);
+                if (!double.TryParse(this.textBox_UserDistance.Text, out CopyDistance)) return;
             }
-            Angle = Convert.ToDouble(this.TextBox_Angle.Text);
+            if (!double.TryParse(this.TextBox_Angle.Text, out Angle)) return;
             if (File.Exists(RecoderPath))
             {
                 File.Delete(RecoderPath);
@@ -126,7 +127,7 @@ namespace PridaLor
             {
                 e.Handled = false;
             }
-            if (Convert.ToInt32(e.KeyChar) == Convert.ToInt32(Keys.Delete))
+            else if (Convert.ToInt32(e.KeyChar) == 127)//127是Delete字符的Ascii码
             {
                 (sender as TextBox).Text = "0";
             }
@@ -160,11 +161,13 @@ namespace PridaLor
             {
                 e.Handled = false;
             }
-            // An empty box is reset to "0", which selects the preset again, and that key skips the
-            // digit filter.
-            if (Convert.ToInt32(e.KeyChar) == Convert.ToInt32(Keys.Delete) || (sender as TextBox).Text == "")
+            // An empty box is reset to "0", which selects the preset again; the "0" is selected, so
+            // a typed digit replaces it, and any other key is blocked.
+            else if (Convert.ToInt32(e.KeyChar) == 127 || (sender as TextBox).Text == "")
             {
                 (sender as TextBox).Text = "0";
+                (sender as TextBox).SelectAll();
+                e.Handled = !char.IsDigit(e.KeyChar);
             }
             else
             {
@@ -181,7 +184,8 @@ namespace PridaLor
                 }
             }
 
-            if (Convert.ToInt32((sender as TextBox).Text) > 10000)
+            int distance;
+            if (int.TryParse((sender as TextBox).Text, out distance) && distance > 10000)
             {
                 (sender as TextBox).Text = "10000";
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -66,6 +68,68 @@ namespace PridaLor.Tests
             Document doc;
             Assert.Equal(Result.Succeeded, CopyHor("3", false, out doc));
             Assert.Single(Trackers(doc));
+        }
+
+        /// <summary>Shows the dialog and lets act work in it as a user would, then closes it: what act noted, or the exception it met.</summary>
+        static string[] InDialog(Action<CopyArrayParameterInput, List<string>> act)
+        {
+            var noted = new List<string>();
+            RevitRun.WhenShown<CopyArrayParameterInput>(f =>
+            {
+                try { act(f, noted); }
+                catch (Exception e) { noted.Add(e.GetType().Name); }
+                f.Close();
+            });
+            new CopyArrayParameterInput().ShowDialog();
+            return noted.ToArray();
+        }
+
+        /// <summary>Types the characters at the end of the box as the keyboard sends them, noting its text after each.</summary>
+        static void Type(TextBox box, List<string> noted, string chars)
+        {
+            box.Focus();
+            box.SelectionStart = box.Text.Length;
+            foreach (char c in chars)
+            {
+                Message m = Message.Create(box.Handle, 0x102, (IntPtr)c, IntPtr.Zero); // WM_CHAR
+                box.WindowTarget.OnMessage(ref m);
+                noted.Add(box.Text);
+            }
+        }
+
+        [Fact]
+        public void CopyCountBoxErasesOnBackspaceBlocksAPeriodAndResetsOnDelete()
+        {
+            Assert.Equal(new[] { "", "2", "2", "0" }, InDialog((f, noted) => Type(f.textBox_CopyCount, noted, "\b2.\x7f")));
+        }
+
+        [Fact]
+        public void CustomDistanceBoxErasesTakesDigitsOnlyAndBearsPastedText()
+        {
+            Assert.Equal(new[] { "60", "6", "", "0", "8", "80", "80", "80a", "80a1" }, InDialog((f, noted) =>
+            {
+                Type(f.textBox_UserDistance, noted, "\b\b\ba80."); // a letter into the emptied box is blocked, a digit replaces the "0"
+                f.textBox_UserDistance.Paste("a");
+                noted.Add(f.textBox_UserDistance.Text);
+                Type(f.textBox_UserDistance, noted, "1");
+            }));
+        }
+
+        [Fact]
+        public void CopyArrayDialogStaysOpenOnConfirmWithEmptyOrNonNumericText()
+        {
+            Assert.Equal(new[] { "True", "True", "True" }, InDialog((f, noted) =>
+            {
+                foreach (string[] bad in new[] { new[] { "textBox_CopyCount", "" }, new[] { "textBox_UserDistance", "6a" }, new[] { "TextBox_Angle", "abc" } })
+                {
+                    Control box = f.Controls.Find(bad[0], true)[0];
+                    string old = box.Text;
+                    box.Text = bad[1];
+                    ((Button)f.Controls.Find("button_MakeSure", true)[0]).PerformClick();
+                    noted.Add(f.Visible.ToString());
+                    box.Text = old;
+                }
+            }));
         }
     }
 }
