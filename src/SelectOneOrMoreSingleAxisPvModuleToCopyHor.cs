@@ -62,6 +62,7 @@ namespace PridaLor
 
             List<FamilyInstance> InstanceAll = new List<FamilyInstance>();
             Document Revit_Doc = commandData.Application.ActiveUIDocument.Document;
+            if (!(Revit_Doc.ActiveView is View3D)) { message = "请选择一个三维视图"; return Result.Failed; }
 
             Selection Revit_Selection = commandData.Application.ActiveUIDocument.Selection;
 
@@ -92,6 +93,7 @@ namespace PridaLor
             }
 
             //修正点的地形
+            if (AllTopoGraphs.Count == 0) { message = "请先创建名称含“地形”的地形表面，谢谢"; return Result.Failed; }
             CorrectTopoGraph = AllTopoGraphs[0];
 
             ElementClassFilter level_filter = new ElementClassFilter(typeof(Level));
@@ -151,6 +153,7 @@ namespace PridaLor
 
                         ///获取交点
                         ReferencePlane FinalPlane = GetFourPointOfSolarLevel(DrawSeed, Revit_Doc, ActiveView, Selected_FamilySymbol);
+                        if (FinalPlane == null) { message = "复制的支架超出了地形范围"; return Result.Failed; }
 
                         Transaction Tran_Creation = new Transaction(Revit_Doc, "CreateSydeTia");
 
@@ -202,20 +205,17 @@ namespace PridaLor
 
                             if(Previous.LookupParameter("注释")!=null)
                             {
-                                 DrawingLabel = Previous.LookupParameter("注释").AsString();
+                                 DrawingLabel = Previous.LookupParameter("注释").AsString() ?? "";
 
-                                 // The last two characters must parse as a number that fits in a
-                                 // short, otherwise Convert.ToInt16 throws; a label shorter than
-                                 // two characters also throws.
-                                 Number = Convert.ToInt16(DrawingLabel .Substring(DrawingLabel.Length - 2, 2));
-
-                                 Number = Number + 1;
+                                 // Only a label ending in two digits is numbered on; for any other
+                                 // label Number stays 0.
+                                 if (DrawingLabel.Length >= 2 && int.TryParse(DrawingLabel.Substring(DrawingLabel.Length - 2, 2), System.Globalization.NumberStyles.None, null, out Number))
+                                     Number = Number + 1;
                             }
 
                             // The two digits read are replaced by the next number, kept to two
-                            // digits ("A09" becomes "A10"). With no "注释" parameter the label is
-                            // empty and Substring(0, -2) throws.
-                            LastDrawingLabel = DrawingLabel.Substring(0, DrawingLabel.Length - 2) + Number.ToString("00");
+                            // digits ("A09" becomes "A10"); any other label is copied as it is.
+                            LastDrawingLabel = Number > 0 ? DrawingLabel.Substring(0, DrawingLabel.Length - 2) + Number.ToString("00") : DrawingLabel;
 
 
 
@@ -226,13 +226,12 @@ namespace PridaLor
 
                             XYZ MyOne = (New_FamilyInstance1.Location as LocationPoint).Point;
 
-                            // The Z difference between the previous and new instance is divided by
-                            // OffestDistance, so a zero spacing divides by zero; e.g. a 0.5 ft
-                            // drop over 2 ft spacing gives -0.25, which is then used as an X
-                            // distance in the instance's own axes.
+                            // CuouPlaneZOffset is the Z difference between the previous and new
+                            // instance per foot of spacing; the new instance is moved along its own
+                            // X axis by CarryLenth, that Z difference itself (zero spacing included).
                             double CuouPlaneZOffset = (NextOne.Z - MyOne.Z) / (OffestDistance);
 
-                            double CarryLenth = OffestDistance * CuouPlaneZOffset;
+                            double CarryLenth = NextOne.Z - MyOne.Z;
 
                             Transaction MoveTran = new Transaction(Revit_Doc, "MoveInstance");
 
@@ -242,7 +241,7 @@ namespace PridaLor
 
                             // OfVector applies only the instance rotation, not its origin, so the
                             // shift follows the copy's local X axis rather than world X.
-                            XYZ TransltaionSource = (New_FamilyInstance1.GetTransform().OfVector(new XYZ(CuouPlaneZOffset, 0, 0)));
+                            XYZ TransltaionSource = (New_FamilyInstance1.GetTransform().OfVector(new XYZ(CarryLenth, 0, 0)));
 
                             New_FamilyInstance1.Location.Move(TransltaionSource);
 
@@ -282,8 +281,7 @@ namespace PridaLor
             try
             {
                 // Only the corrected topography is searched, and the intersector looks for faces
-                // in the given 3D view; a null view or non-3D active view ends up in the outer
-                // catch.
+                // in the given 3D view; Execute stops first when the active view is not 3D.
                 ReferenceIntersector TopWasIntersector = new ReferenceIntersector(CorrectTopoGraph.Id, FindReferenceTarget.Face, activeview);
 
                 // Normalize makes the ray direction unit length, so the magnitude passed in as
@@ -356,8 +354,10 @@ namespace PridaLor
             Orgin = DrawPoint(doc, offest, new XYZ(0, 0, -10000), activeview as View3D);
 
             // Points that miss the ground all collapse onto the origin, so the three points can
-            // coincide and the plane cannot be created.
-            ReferencePlane replane = doc.Create.NewReferencePlane2(Orgin, origin_upPoint, orgin_rightPoint, doc.ActiveView);
+            // coincide; then no plane is created and null is returned.
+            ReferencePlane replane = null;
+            try { replane = doc.Create.NewReferencePlane2(Orgin, origin_upPoint, orgin_rightPoint, doc.ActiveView); }
+            catch (Autodesk.Revit.Exceptions.ArgumentException) { }
 
             FourPointCreation.Commit();
 

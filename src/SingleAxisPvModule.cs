@@ -25,6 +25,7 @@ namespace PridaLor
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             Document m_doc = commandData.Application.ActiveUIDocument.Document;
+            if (!(m_doc.ActiveView is View3D)) { message = "请选择一个三维视图"; return Result.Failed; }
             FilteredElementCollector topGraHps = new FilteredElementCollector(m_doc).OfClass(typeof(TopographySurface));
             List<TopographySurface> topographySurfaces = new List<TopographySurface>();
             foreach (TopographySurface e in topGraHps)
@@ -35,7 +36,8 @@ namespace PridaLor
                     topographySurfaces.Add(e);
                 }
             }
-            // Requires at least one topography named with 地形, otherwise the index throws.
+            // Requires at least one topography named with 地形, otherwise the command stops.
+            if (topographySurfaces.Count == 0) { message = "请先创建名称含“地形”的地形表面，谢谢"; return Result.Failed; }
             CorrectTopoGraph = topographySurfaces[0];
             FilteredElementCollector fil = new FilteredElementCollector(m_doc).OfClass(typeof(FamilySymbol));
             foreach (FamilySymbol el in fil)
@@ -62,15 +64,18 @@ namespace PridaLor
             // first pick, which the placement below uses.
             ReferencePlane referencePlane1 = GetFourPointOfSolarLevel(Point1, m_doc, m_doc.ActiveView);
             XYZ Yvec = referencePlane1.GetPlane().YVec;
-            Autodesk.Revit.DB.Transaction transaction = new Transaction(m_doc, "SettingFamilyInstance");
-            transaction.Start();
-            // The instance sits on the fitted plane, offset half the module width along +X from
-            // Orgin. The mount type must have been found, or placement gets a null symbol.
-            Autodesk.Revit.DB.FamilyInstance instance = m_doc.Create.NewFamilyInstance(referencePlane1.GetReference(), Orgin - new XYZ(PvModuleWidth/2 *(-1), 0, 0),(Point2 - Point1).Normalize(), SingleAxisPvModuleSymbol);
-            // SetValueString parses these values in the document's display units.
-            instance.LookupParameter("偏移").SetValueString("-0.7");
-            instance.LookupParameter("追踪太阳角度").SetValueString("0");
-            transaction.Commit();
+            using (Autodesk.Revit.DB.Transaction transaction = new Transaction(m_doc, "SettingFamilyInstance"))
+            {
+                transaction.Start();
+                // The instance sits on the fitted plane, offset half the module width along +X from
+                // Orgin. The mount type must have been found, or placement gets a null symbol and the
+                // transaction is rolled back.
+                Autodesk.Revit.DB.FamilyInstance instance = m_doc.Create.NewFamilyInstance(referencePlane1.GetReference(), Orgin - new XYZ(PvModuleWidth/2 *(-1), 0, 0),(Point2 - Point1).Normalize(), SingleAxisPvModuleSymbol);
+                // SetValueString parses these values in the document's display units.
+                instance.LookupParameter("偏移").SetValueString("-0.7");
+                instance.LookupParameter("追踪太阳角度").SetValueString("0");
+                transaction.Commit();
+            }
             return Autodesk.Revit.UI.Result.Succeeded;
         }
         public ReferencePlane GetFourPointOfSolarLevel(XYZ offest, Document doc, Autodesk.Revit.DB.View activeview)
@@ -120,8 +125,8 @@ namespace PridaLor
                     {
                         Reference reference = referenceWithContext.GetReference();
                         XYZ intersection = reference.GlobalPoint;
-                        // Hits are raised by a fixed 5 ft. A miss or an error returns (0,0,0),
-                        // which would skew the fitted plane.
+                        // Hits are raised by a fixed 5 ft. A miss returns (0,0,0), which would
+                        // skew the fitted plane; Execute stops first when the view is not 3D.
                         retval = intersection + new XYZ(0, 0, 5);
                     }
                     catch (Exception e)
@@ -154,9 +159,9 @@ namespace PridaLor
 
             Transaction transaction = new Transaction(doc, "CreatePlane");
             transaction.Start();
-            // Here the origin is the lifted left probe point itself, not a ground hit.
-            Orgin = xyz1;
-            ReferencePlane referencePlane = doc.Create.NewReferencePlane2(Orgin, xyz3, xyz2p, doc.ActiveView);
+            // The plane passes through the ground hits under the left, upper and right probes.
+            Orgin = xyz1p;
+            ReferencePlane referencePlane = doc.Create.NewReferencePlane2(Orgin, xyz3p, xyz2p, doc.ActiveView);
             transaction.Commit();
             return referencePlane;
         }

@@ -52,10 +52,11 @@ namespace PridaLor.Tests
             Assert.Equal(Result.Succeeded, CopyHor("3", true, out doc));
             FamilyInstance[] all = Trackers(doc).OrderBy(t => At(t).X).ToArray();
             Assert.Equal(4, all.Length);
-            // Each copy about one width (its box in X) and the 600 mm gap east of the one before, 3 ft above the ground below it.
+            // Each copy about one width (its box in X) and the 600 mm gap east of the one before, moved along X by their Z
+            // difference, 3 ft above the ground below it: the template sits 5 ft above it, so the first copy comes nearer.
             for (int i = 1; i < 4; i++)
             {
-                Assert.InRange(At(all[i]).X - At(all[i - 1]).X, 6 + 600 / 304.8, 7.5 + 600 / 304.8);
+                Assert.InRange(At(all[i]).X - At(all[i - 1]).X, (i == 1 ? 5 : 6) + 600 / 304.8, (i == 1 ? 6 : 7.5) + 600 / 304.8);
                 Assert.Equal(Ground(At(all[i])) + 3, At(all[i]).Z, 3);
             }
             Assert.Equal(new[] { "A09", "A10", "A11", "A12" }, all.Select(t => t.LookupParameter("注释").AsString()));
@@ -130,6 +131,78 @@ namespace PridaLor.Tests
                     box.Text = old;
                 }
             }));
+        }
+
+        /// <summary>A fresh trackers.xml, changed by edit.</summary>
+        static string EditedModel(System.Action<System.Xml.Linq.XElement> edit)
+        {
+            string path = RevitRun.Model("trackers.xml");
+            var model = System.Xml.Linq.XElement.Load(path);
+            edit(model);
+            model.Save(path);
+            return path;
+        }
+
+        static System.Xml.Linq.XElement Element(System.Xml.Linq.XElement model, string id) =>
+            model.Elements("element").Single(e => (string)e.Attribute("id") == id);
+
+        static Result CopyHorOn(string path, string count, string gap, out Document doc)
+        {
+            RevitRun.WhenShown<CopyArrayParameterInput>(f =>
+            {
+                f.textBox_CopyCount.Text = count;
+                f.textBox_UserDistance.Text = gap;
+                ((Button)f.Controls.Find("button_MakeSure", true)[0]).PerformClick();
+            });
+            Result r = RevitRun.Execute(new SelectOneOrMoreSingleAxisPvModuleToCopyHor(), path, "8\n", out doc);
+            doc = RevitRun.Open(doc.PathName);
+            return r;
+        }
+
+        [Fact]
+        public void TrackerCommandsStopWithoutA3DViewOrATerrain()
+        {
+            Document doc;
+            // A floor plan active: both stop before any pick (an empty answer would cancel the pick).
+            string plan = EditedModel(m =>
+            {
+                m.Add(System.Xml.Linq.XElement.Parse("<element id=\"2\" class=\"ViewPlan\" name=\"标高 1\" viewType=\"FloorPlan\" level=\"1\" />"));
+                m.SetAttributeValue("activeView", "2");
+            });
+            Assert.Equal(Result.Failed, RevitRun.Execute(new SingleAxisPvModule(), plan, "100 100 0\n90 100 0\n", out doc));
+            Assert.Equal(Result.Failed, RevitRun.Execute(new SelectOneOrMoreSingleAxisPvModuleToCopyHor(), plan, "", out doc));
+            // No topography named 地形.
+            string noTerrain = EditedModel(m => Element(m, "4").Element("p").Value = "场地");
+            Assert.Equal(Result.Failed, RevitRun.Execute(new SingleAxisPvModule(), noTerrain, "100 100 0\n90 100 0\n", out doc));
+            Assert.Equal(Result.Failed, CopyHorOn(noTerrain, "1", "600", out doc));
+        }
+
+        [Fact]
+        public void CopyHorStopsWhenACopyFallsBeyondTheTerrain()
+        {
+            Document doc;
+            // The terrain ends at x = 117: the first copy fits, the second lies beyond it.
+            string path = EditedModel(m =>
+            {
+                var tris = Element(m, "4").Elements("tri").ToArray();
+                tris[0].Value = "0 0 0; 117 0 5.85; 117 300 35.85";
+                tris[1].Value = "0 0 0; 117 300 35.85; 0 300 30";
+            });
+            Assert.Equal(Result.Failed, CopyHorOn(path, "3", "600", out doc));
+        }
+
+        [Fact]
+        public void CopyHorCopiesWithNoGapAndAnUnnumberedLabel()
+        {
+            Document doc;
+            string path = EditedModel(m => Element(m, "8").Elements("p").Single(p => (string)p.Attribute("n") == "注释").Value = "支架");
+            Assert.Equal(Result.Succeeded, CopyHorOn(path, "2", "00", out doc));
+            FamilyInstance[] all = Trackers(doc).OrderBy(t => At(t).X).ToArray();
+            Assert.Equal(3, all.Length);
+            for (int i = 1; i < 3; i++) // about one box width east of the one before, less their Z difference
+                Assert.InRange(At(all[i]).X - At(all[i - 1]).X, 5, 7.5);
+            // A label that does not end in two digits is copied as it is.
+            Assert.All(all, t => Assert.Equal("支架", t.LookupParameter("注释").AsString()));
         }
     }
 }
