@@ -27,10 +27,9 @@ namespace PridaLor
             int PVRowNumber = 0;
             foreach (MPVSClass mm in LeftDownList)
             {
-                // A new row starts when Y moves by more than half of RowMinestDistance from the
-                // previous box. PVNextRowStart starts at 0, so the first box always opens row 1
-                // unless its Y lies within that half distance of 0.
-                if (Math.Abs(mm.MPVSLocation.Y - PVNextRowStart) > RowMinestDistance / 2)
+                // The first box opens row 1, and a new row starts when Y moves by more than half
+                // of RowMinestDistance from the previous box.
+                if (PVRowNumber == 0 || Math.Abs(mm.MPVSLocation.Y - PVNextRowStart) > RowMinestDistance / 2.0)
                 {
                     PVNextRowStart = mm.MPVSLocation.Y;
                     PVRowNumber++;
@@ -322,10 +321,10 @@ namespace PridaLor
                                                     {
                                                         CableXYZ.Add(new XYZ(kk.X, MPVSLocation.Y, kk.Z));
                                                     }
-                                                    // When the head lines up in X with the inverter, the
-                                                    // cable turns to the inverter's X at the current Y
-                                                    // instead of running to the head.
-                                                    if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
+                                                    // Otherwise, when the head lines up in X with the
+                                                    // inverter, the cable turns to the inverter's X at the
+                                                    // current Y instead of running to the head.
+                                                    else if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         CableXYZ.Add(new XYZ(MPVSLocation.X, kk.Y, kk.Z));
                                                     }
@@ -341,7 +340,7 @@ namespace PridaLor
                                                     {
                                                         CableXYZ.Add(new XYZ(kk.X, MPVSLocation.Y, kk.Z));
                                                     }
-                                                    if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         CableXYZ.Add(new XYZ(MPVSLocation.X, kk.Y, kk.Z));
                                                     }
@@ -366,7 +365,7 @@ namespace PridaLor
                                                 {
                                                     CableXYZ.Add(new XYZ(kk.X, MPVSLocation.Y, kk.Z));
                                                 }
-                                                if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     CableXYZ.Add(new XYZ(MPVSLocation.X, kk.Y, kk.Z));
                                                 }
@@ -382,7 +381,7 @@ namespace PridaLor
                                                 {
                                                     CableXYZ.Add(new XYZ(kk.X, kkss.Y, kk.Z));
                                                 }
-                                                if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     CableXYZ.Add(new XYZ(MPVSLocation.X, kk.Y, kk.Z));
                                                 }
@@ -580,7 +579,7 @@ namespace PridaLor
                                                     {
                                                         CableXYZ.Add(new XYZ(kk.X, MPVSLocation.Y, kk.Z));
                                                     }
-                                                    if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         CableXYZ.Add(new XYZ(MPVSLocation.X, kk.Y, kk.Z));
                                                     }
@@ -596,7 +595,7 @@ namespace PridaLor
                                                     {
                                                         CableXYZ.Add(new XYZ(kk.X, MPVSLocation.Y, kk.Z));
                                                     }
-                                                    if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(kkss.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         CableXYZ.Add(new XYZ(MPVSLocation.X, kk.Y, kk.Z));
                                                     }

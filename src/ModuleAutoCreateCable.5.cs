@@ -29,12 +29,10 @@ namespace PridaLor
                 // the previous box's Y by more than half of RowMinestDistance. For example, with
                 // RowMinestDistance 10, Ys of 100, 102, 104 and 120 give rows 1, 1, 1 and 2. A row
                 // can drift slowly in Y and still stay one row, because CurrCenterY follows every
-                // box and not the row's first box. CurrCenterY starts at 0, so a first box with
-                // |Y| within half the spacing keeps row number 0. The loops below only handle rows
-                // 1 to CurrNum.
+                // box and not the row's first box. The first box always opens row 1.
                 foreach (MPVSClass item in RightDownList)
                 {
-                    if (Math.Abs(item.MPVSLocation.Y - CurrCenterY) > RowMinestDistance / 2)
+                    if (CurrNum == 0 || Math.Abs(item.MPVSLocation.Y - CurrCenterY) > RowMinestDistance / 2.0)
                     {
                         CurrCenterY = item.MPVSLocation.Y;
                         CurrNum++;
@@ -427,10 +425,10 @@ namespace PridaLor
                             double CurrX = itemptr.MPVSLocation.X;
                             if (!itemptr.IsTheHeadPvCombiner)
                             {
-                                // For a box that is not the head, the last box in this row's list
-                                // is used as the first waypoint. The route goes there before
-                                // looking at other rows.
-                                CurrFindList.Add(CurrList[CurrList.Count - 1]);//找本排的的头汇流箱必须要遍历
+                                // For a box that is not the head, the row's head is used as the
+                                // first waypoint. The route goes there before looking at other
+                                // rows.
+                                CurrFindList.Add(CurrList.Find(m => m.IsTheHeadPvCombiner));//找本排的的头汇流箱必须要遍历
                             }
                             foreach (MPVSClass item in RightDownList)
                             {

@@ -141,9 +141,29 @@ namespace PridaLor.Tests
             // Below right of the inverter: a row of 13041 and its lead 13091 (the smaller X), then the leads 13101, 150 feet
             // east of 13091, and 13111.
             var cables = RunWithBoxes(("13041", 120, -305), ("13091", 50, -295), ("13101", 200, -200), ("13111", 140, -100));
-            IList<XYZ> points = Curve(cables["Cable_1304"]).Tessellate();
+            AssertStraightRuns(cables["Cable_1304"]);
+        }
+
+        static void AssertStraightRuns(FamilyInstance cable)
+        {
+            IList<XYZ> points = Curve(cable).Tessellate();
             for (int i = 1; i < points.Count; i++)
                 Assert.True(Math.Abs(points[i].X - points[i - 1].X) < 1e-6 || Math.Abs(points[i].Y - points[i - 1].Y) < 1e-6, points[i - 1] + " to " + points[i]);
+        }
+
+        [Fact]
+        public void ALowerLeftRowNearTheInvertersYGetsItsCables()
+        {
+            // All three boxes left of and below the inverter stand in one row 10 feet below it: it still is row 1.
+            var cables = RunWithBoxes(("13011", -100, -10), ("13021", -60, -10), ("13031", -140, -10));
+            Assert.Superset(new HashSet<string> { "Cable_1301", "Cable_1302", "Cable_1303" }, new HashSet<string>(cables.Keys));
+        }
+
+        [Fact]
+        public void ABoxBesideItsLowerLeftRowsLeadNearTheInvertersYRunsStraight()
+        {
+            // 13011 beside its lead 13021, 20 feet below the inverter; 13121 leads the next row, in line with 13021.
+            AssertStraightRuns(RunWithBoxes(("13011", -50, -30), ("13021", -45, -20), ("13121", -40, -2))["Cable_1301"]);
         }
     }
 }
