@@ -18,8 +18,7 @@ namespace PridaLor
             if (pvModules.Count>0)
             {
                 #region 为右下数组分配行数与列数，行序号从下往上数,列序号从右往左数MPVSRowNumber;
-                // CompY starts at zero, so the first combiner opens row 1 as long as its Y is more
-                // than half of RowMinestDistance away from zero.
+                // The first combiner always opens row 1.
                 double CompY = 0.0;
                 int indexRow = 0;
                 //第一步遍历右下数组，标记每一个组件集线器的rowNumber;
@@ -30,7 +29,7 @@ namespace PridaLor
                     // the list order, and a slow drift in Y can keep growing one row. For example,
                     // with RowMinestDistance 10 and Y values 100, 101, 150 in that order, the
                     // first two land in row 1 and 150 opens row 2.
-                    if (Math.Abs(mpvs.MPVSLocation.Y - CompY) > RowMinestDistance / 2)
+                    if (indexRow == 0 || Math.Abs(mpvs.MPVSLocation.Y - CompY) > RowMinestDistance / 2.0)
                     {
                         CompY = mpvs.MPVSLocation.Y;
                         indexRow++;
@@ -467,7 +466,7 @@ namespace PridaLor
                                                         cablelines.Add(new XYZ(mpvsArray.X, MPVSLocation.Y, mpvsArray.Z));
                                                     }
                                                     //这里还要判断X坐标值的大小：
-                                                    if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray.Y, mpvsArray.Z));
                                                     }
@@ -483,7 +482,7 @@ namespace PridaLor
                                                     {
                                                         cablelines.Add(new XYZ(mpvsArray.X, MPVSLocation.Y, mpvsArray.Z));
                                                     }
-                                                    if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray.Y, mpvsArray.Z));
                                                     }
@@ -508,7 +507,7 @@ namespace PridaLor
                                                     {
                                                         cablelines.Add(new XYZ(mpvsArray.X, MPVSLocation.Y, mpvsArray.Z));
                                                     }
-                                                    if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray.Y, mpvsArray.Z));
                                                     }
@@ -524,7 +523,7 @@ namespace PridaLor
                                                     {
                                                         cablelines.Add(new XYZ(mpvsArray.X, mpvs.Y, mpvsArray.Z));
                                                     }
-                                                    if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
+                                                    else if (Math.Abs(mpvs.X - MPVSLocation.X) < CenterDistance)
                                                     {
                                                         cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray.Y, mpvsArray.Z));
                                                     }
@@ -656,8 +655,7 @@ namespace PridaLor
                             #endregion
                             #endregion
                             #region 开始创建模型线
-                            // This name takes four characters starting at the second, so MPVSCode
-                            // must have at least 5 characters or Substring throws. Combiners whose
+                            // The name takes the first four characters of MPVSCode. Combiners whose
                             // codes share those characters get the same cable name.
                             string mycable = "Cable_" + AllPvMPVSinthisRow[j].MPVSCode.Substring(0, 4);
                             List<XYZ> cablelineandfinallydepth = CaculateDepth(Revit_Doc, cablelines, CableDepth, MinestDistance);

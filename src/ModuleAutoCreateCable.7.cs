@@ -24,8 +24,7 @@ namespace PridaLor
         {
             //各种获取电缆需要的信息并且进行布线
             double RecordYnum = 0;
-            // RowNum stays 0 until a string starts a new row. Any string kept in row 0 is never
-            // routed, because the later loops start at row 1.
+            // The first string always starts row 1.
             int RowNum = 0;
             // Row grouping depends on LeftUpList already being ordered by Y. A string whose Y lies
             // within half of RowMinestDistance of the previous string joins that string's row. For
@@ -35,7 +34,7 @@ namespace PridaLor
             {
                 // The comparison is against the previous string's Y, not the first Y of the row. A
                 // slow drift in Y can therefore keep adding strings to one row.
-                if (Math.Abs(pvclass.MPVSLocation.Y - RecordYnum) > RowMinestDistance / 2)
+                if (RowNum == 0 || Math.Abs(pvclass.MPVSLocation.Y - RecordYnum) > RowMinestDistance / 2.0)
                 {
                     RecordYnum = pvclass.MPVSLocation.Y;
                     RowNum++;
@@ -353,10 +352,9 @@ namespace PridaLor
 
                                     }
 
-                                    // Same handling as above for a chain point to the left. The X
-                                    // tests against the collection point here can add two points
-                                    // in one step. For example, they can add both a turn onto the
-                                    // collection point's Y line and a turn onto its X line.
+                                    // Same handling as above for a chain point to the left. When
+                                    // the route does not turn onto the collection point's Y line,
+                                    // the X tests against the collection point come next.
                                     if (NowPoint.X > NextPoint.X)
                                     {
                                         XYZ Nearest = XYZ.Zero;
@@ -396,11 +394,10 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
                                                 }
-
-                                                // When the chain point already lines up in X with
-                                                // the collection point, the route jumps to that X at
-                                                // the current Y.
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                // Otherwise, when the chain point already lines up in
+                                                // X with the collection point, the route jumps to
+                                                // that X at the current Y.
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(MPVSLocation.X, NowPoint.Y, NowPoint.Z));
@@ -420,8 +417,7 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
                                                 }
-
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
@@ -446,8 +442,7 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
                                                 }
-
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
@@ -467,8 +462,7 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, NextPoint.Y, NowPoint.Z));
                                                 }
-
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist2.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
@@ -699,12 +693,10 @@ namespace PridaLor
 
                                                     Pointlist3.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
                                                 }
-
-                                                // The collection point's X is tested against
-                                                // NextPoint, the chain point, not against Nearest.
-                                                // This test can add a second point after the turn
-                                                // just above.
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                // Otherwise the collection point's X is tested
+                                                // against NextPoint, the chain point, not against
+                                                // Nearest.
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
@@ -723,8 +715,7 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
                                                 }
-
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
@@ -751,8 +742,7 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
                                                 }
-
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(MPVSLocation.X, NowPoint.Y, NowPoint.Z));
@@ -771,8 +761,7 @@ namespace PridaLor
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(NowPoint.X, NextPoint.Y, NowPoint.Z));
                                                 }
-
-                                                if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(NextPoint.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     // 创建线的几何
                                                     Pointlist3.Add(new XYZ(NowPoint.X, MPVSLocation.Y, NowPoint.Z));
@@ -923,9 +912,8 @@ namespace PridaLor
                             Pointlist3.Add(MPVSLocation);
                         }
 
-                        // This name takes four characters starting at index 1, unlike the
-                        // single-string case. MPVSCode must therefore be at least 5 characters
-                        // long, or Substring throws.
+                        // As in the single-string case, the name takes the first four characters
+                        // of MPVSCode.
                         string QuZhongDaoWeiZhi1 = "Cable_" + aimclass[i].MPVSCode.Substring(0, 4);
 
                         List<XYZ> Pointlist3_1 = new List<XYZ>();

@@ -129,10 +129,18 @@ namespace PridaLor.Tests
         });
 
         [Fact]
-        public void ALowerRightBoxNearTheInvertersYGetsItsCable()
+        public void RowsNearTheInvertersYGetTheirCables()
         {
-            // The only box right of and below the inverter lies 10 feet below it: it still opens a row.
+            // Each quadrant's first row lies within 5 m of the inverter's Y: it still opens row 1.
+            // The only box right of and below the inverter, 10 feet below it.
             Assert.Contains("Cable_1304", RunWithBoxes(("13041", 80, -10)).Keys);
+            // All three boxes left of and below the inverter, in one row 10 feet below it.
+            var cables = RunWithBoxes(("13011", -100, -10), ("13021", -60, -10), ("13031", -140, -10));
+            Assert.Superset(new HashSet<string> { "Cable_1301", "Cable_1302", "Cable_1303" }, new HashSet<string>(cables.Keys));
+            // The upper left row, 8 to 10 feet above the inverter.
+            cables = RunWithBoxes(("13071", -90, 10), ("13081", -50, 8));
+            Assert.Contains("Cable_1307", cables.Keys);
+            Assert.Contains("Cable_1308", cables.Keys);
         }
 
         [Fact]
@@ -148,15 +156,7 @@ namespace PridaLor.Tests
         {
             IList<XYZ> points = Curve(cable).Tessellate();
             for (int i = 1; i < points.Count; i++)
-                Assert.True(Math.Abs(points[i].X - points[i - 1].X) < 1e-6 || Math.Abs(points[i].Y - points[i - 1].Y) < 1e-6, points[i - 1] + " to " + points[i]);
-        }
-
-        [Fact]
-        public void ALowerLeftRowNearTheInvertersYGetsItsCables()
-        {
-            // All three boxes left of and below the inverter stand in one row 10 feet below it: it still is row 1.
-            var cables = RunWithBoxes(("13011", -100, -10), ("13021", -60, -10), ("13031", -140, -10));
-            Assert.Superset(new HashSet<string> { "Cable_1301", "Cable_1302", "Cable_1303" }, new HashSet<string>(cables.Keys));
+                Assert.True(Math.Abs(points[i].X - points[i - 1].X) < 1e-6 || Math.Abs(points[i].Y - points[i - 1].Y) < 1e-6, cable.Symbol.FamilyName + ": " + points[i - 1] + " to " + points[i]);
         }
 
         [Fact]
@@ -164,6 +164,17 @@ namespace PridaLor.Tests
         {
             // 13011 beside its lead 13021, 20 feet below the inverter; 13121 leads the next row, in line with 13021.
             AssertStraightRuns(RunWithBoxes(("13011", -50, -30), ("13021", -45, -20), ("13121", -40, -2))["Cable_1301"]);
+        }
+
+        [Fact]
+        public void UpperLeftCablesTurningOntoTheInvertersYRunOnlyStraight()
+        {
+            // Upper left leads 1307 (one in its row), 1308 and 1312 stepping west; 1308 lies within 10 m of the inverter's Y.
+            AssertStraightRuns(RunWithBoxes(("13071", -60, 100), ("13081", -70, 30), ("13121", -80, 0))["Cable_1307"]);
+            // A row of 1307 (its lead) and 1308, then the leads 1312, within 10 m of the inverter's Y, and 1313 stepping east.
+            var cables = RunWithBoxes(("13071", -120, 100), ("13081", -100, 100), ("13121", -90, 30), ("13131", -80, 0));
+            AssertStraightRuns(cables["Cable_1307"]);
+            AssertStraightRuns(cables["Cable_1308"]);
         }
     }
 }
