@@ -242,10 +242,9 @@ namespace PridaLor
                                     }
                                     #endregion
                                     #region 如果这个点的横坐标与锁定的排汇柜横坐标更近，则先转排汇柜X，再转PVS的Y
-                                    // Dotfind starts as the origin. An X of 0 is used as the sign
-                                    // that no target was found, so a real box at X = 0 would be
-                                    // handled as if none had been found.
-                                    if (Dotfind.X != 0)
+                                    // findpvmclass stays null when no target was found, whatever
+                                    // the X of a found one.
+                                    if (findpvmclass != null)
                                     {
                                         // This picks the order of the turn. When the X gap is the
                                         // smaller one, the path runs along X to the target's
@@ -284,7 +283,7 @@ namespace PridaLor
                                     #endregion
                                     //如果数据不正确，或者达到最大值，则后面同样方法来获得下一条pvc方向线路，仅确保y值连接正常
                                     #region 数据不正确，或者达到最大值
-                                    if (Dotfind.X == 0)
+                                    if (findpvmclass == null)
                                     {
                                         // With no lead-box target left, the path is routed toward
                                         // the chained box itself, newdot. The axis is chosen by
@@ -344,7 +343,7 @@ namespace PridaLor
                                             }
                                         }
                                     }
-                                    if (Dotfind.X != 0)
+                                    if (findpvmclass != null)
                                     {
                                         if (Math.Abs(Dotpanduan1.X - Dotfind.X) < Math.Abs(Dotpanduan1.Y - Dotfind.Y))
                                         {
@@ -352,11 +351,11 @@ namespace PridaLor
                                             {
                                                 LineEndList.Add(new XYZ(Dotpanduan1.X, MPVSLocation.Y, Dotpanduan1.Z));
                                             }
-                                            // In the leftward case, a box whose X is already
-                                            // within CenterDistance of the inverter sends the path
-                                            // horizontally to the inverter's X line instead of
+                                            // Otherwise, in the leftward case, a box whose X is
+                                            // already within CenterDistance of the inverter sends the
+                                            // path horizontally to the inverter's X line instead of
                                             // toward the target.
-                                            if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                            else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                             {
                                                 LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                             }
@@ -372,7 +371,7 @@ namespace PridaLor
                                             {
                                                 LineEndList.Add(new XYZ(Dotpanduan1.X, MPVSLocation.Y, Dotpanduan1.Z));
                                             }
-                                            if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                            else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                             {
                                                 LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                             }
@@ -384,7 +383,7 @@ namespace PridaLor
 
                                         }
                                     }
-                                    if (Dotfind.X == 0)
+                                    if (findpvmclass == null)
                                     {
                                         if (Math.Abs(newdot.X - MPVSLocation.X) < Math.Abs(newdot.Y - MPVSLocation.Y))
                                         {
@@ -392,7 +391,7 @@ namespace PridaLor
                                             {
                                                 LineEndList.Add(new XYZ(Dotpanduan1.X, MPVSLocation.Y, Dotpanduan1.Z));
                                             }
-                                            if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                            else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                             {
                                                 LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                             }
@@ -408,7 +407,7 @@ namespace PridaLor
                                             {
                                                 LineEndList.Add(new XYZ(Dotpanduan1.X, newdot.Y, Dotpanduan1.Z));
                                             }
-                                            if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                            else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                             {
                                                 LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                             }
@@ -617,7 +616,7 @@ namespace PridaLor
                                         }
                                         #endregion
                                         #region 如果这个点的横坐标与锁定的排汇柜横坐标更近，则先转排汇柜X，再转PVS的Y
-                                        if (Dotfind.X != 0)
+                                        if (findpvmclass != null)
                                         {
                                             if (Math.Abs(Dotpanduan1.X - Dotfind.X) < Math.Abs(Dotpanduan1.Y - Dotfind.Y))
                                             {
@@ -625,11 +624,11 @@ namespace PridaLor
                                                 {
                                                     LineEndList.Add(new XYZ(Dotpanduan1.X, MPVSLocation.Y, Dotpanduan1.Z));
                                                 }
-                                                // In the rightward case of this branch, a chained
-                                                // box already within CenterDistance of the inverter
-                                                // in X sends the path horizontally onto the
+                                                // Otherwise, in the rightward case of this branch, a
+                                                // chained box already within CenterDistance of the
+                                                // inverter in X sends the path horizontally onto the
                                                 // inverter's X line.
-                                                if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                                 }
@@ -645,7 +644,7 @@ namespace PridaLor
                                                 {
                                                     LineEndList.Add(new XYZ(Dotpanduan1.X, MPVSLocation.Y, Dotpanduan1.Z));
                                                 }
-                                                if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                                 }
@@ -659,7 +658,7 @@ namespace PridaLor
                                         #endregion
                                         //如果数据不正确，或者达到最大值，则后面同样方法来获得下一条pvc方向线路，仅确保y值连接正常
                                         #region 数据不正确，或者达到最大值
-                                        if (Dotfind.X == 0)
+                                        if (findpvmclass == null)
                                         {
                                             if (Math.Abs(newdot.X - MPVSLocation.X) < Math.Abs(newdot.Y - MPVSLocation.Y))
                                             {
@@ -667,7 +666,7 @@ namespace PridaLor
                                                 {
                                                     LineEndList.Add(new XYZ(Dotpanduan1.X, MPVSLocation.Y, Dotpanduan1.Z));
                                                 }
-                                                if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                                 }
@@ -683,7 +682,7 @@ namespace PridaLor
                                                 {
                                                     LineEndList.Add(new XYZ(Dotpanduan1.X, newdot.Y, Dotpanduan1.Z));
                                                 }
-                                                if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
+                                                else if (Math.Abs(newdot.X - MPVSLocation.X) < CenterDistance)
                                                 {
                                                     LineEndList.Add(new XYZ(MPVSLocation.X, Dotpanduan1.Y, Dotpanduan1.Z));
                                                 }
@@ -722,7 +721,7 @@ namespace PridaLor
                                                 }
                                             }
                                         }
-                                        if (Dotfind.X != 0)
+                                        if (findpvmclass != null)
                                         {
                                             if (Math.Abs(Dotpanduan1.X - Dotfind.X) < Math.Abs(Dotpanduan1.Y - Dotfind.Y))
                                             {
@@ -750,7 +749,7 @@ namespace PridaLor
 
                                             }
                                         }
-                                        if (Dotfind.X == 0)
+                                        if (findpvmclass == null)
                                         {
                                             if (Math.Abs(newdot.X - MPVSLocation.X) < Math.Abs(newdot.Y - MPVSLocation.Y))
                                             {

@@ -17,9 +17,8 @@ namespace PridaLor
         {
             if (pvModules.Count > 0)
             {
-                // Row numbering follows the order of RightUpList. lastY starts at 0, so an entry
-                // whose Y is within RowMinestDistance/2 of 0 before any row has started keeps row
-                // number 0. The loops below start at 1 and never visit row 0.
+                // Row numbering follows the order of RightUpList. The first entry always starts
+                // row 1.
                 double lastY = 0;
                 int rownum = 0;
                 foreach (var pvc in RightUpList)
@@ -27,7 +26,7 @@ namespace PridaLor
                     // A new row starts only when Y jumps by more than half of RowMinestDistance
                     // from the previous entry. For example, with RowMinestDistance 10 and Ys of
                     // 100, 103, 106 and 120, the first three share row 1 and 120 starts row 2.
-                    if(Math.Abs(pvc.MPVSLocation.Y - lastY)>RowMinestDistance/2)
+                    if (rownum == 0 || Math.Abs(pvc.MPVSLocation.Y - lastY) > RowMinestDistance / 2.0)
                     {
                         lastY = pvc.MPVSLocation.Y;
                         rownum++;
@@ -234,6 +233,7 @@ namespace PridaLor
                                     else
                                     {
                                         templist.Add(newpoint - new XYZ(ColDistance, 0, 0));
+                                        templist.Add(MPVSLocation - new XYZ(ColDistance, 0, 0));
                                         templist.Add(MPVSLocation);
                                     }
                                     
@@ -313,12 +313,12 @@ namespace PridaLor
                                     {
                                         XYZ myCurrentPoint = templist[templist.Count - 1];
                                         XYZ targetpoint = temmatelist[tema].MPVSLocation;
-                                        Line template = Line.CreateBound(new XYZ(myCurrentPoint.X, targetpoint.Y, myCurrentPoint.Z), new XYZ(targetpoint.X, targetpoint.Y, myCurrentPoint.Z));
                                         // This steps only toward links to the left. Each step ends
                                         // ColDistance left of the link's X, so the cable runs
                                         // beside that unit rather than through it.
                                         if (myCurrentPoint.X > targetpoint.X)
                                         {
+                                            Line template = Line.CreateBound(new XYZ(myCurrentPoint.X, targetpoint.Y, myCurrentPoint.Z), new XYZ(targetpoint.X, targetpoint.Y, myCurrentPoint.Z));
                                             templist.Add(new XYZ(myCurrentPoint.X, targetpoint.Y, myCurrentPoint.Z));
                                             templist.Add(new XYZ(targetpoint.X - ColDistance, targetpoint.Y, myCurrentPoint.Z));
                                         }
@@ -442,9 +442,9 @@ namespace PridaLor
                                     {
                                         XYZ myCurrentPoint = templist[templist.Count - 1];
                                         XYZ targetpoint = temmatelist[tema].MPVSLocation;
-                                        Line template = Line.CreateBound(new XYZ(myCurrentPoint.X, targetpoint.Y, myCurrentPoint.Z), new XYZ(targetpoint.X, targetpoint.Y, myCurrentPoint.Z));
                                         if (myCurrentPoint.X > targetpoint.X)
                                         {
+                                            Line template = Line.CreateBound(new XYZ(myCurrentPoint.X, targetpoint.Y, myCurrentPoint.Z), new XYZ(targetpoint.X, targetpoint.Y, myCurrentPoint.Z));
                                             // A link is followed only when it lies left of both
                                             // the current route end and the anchor head.
                                             if(mytemmpvs.MPVSLocation.X>targetpoint.X)
@@ -472,9 +472,10 @@ namespace PridaLor
                                     }
                                     else
                                     {
-                                        // When the vertical drop would cross panels, no bend is
-                                        // added here. The route goes from its current end straight
-                                        // to the inverter.
+                                        // When the vertical drop would cross panels, it is shifted
+                                        // left by ColDistance, as for a head.
+                                        templist.Add(newpoint - new XYZ(ColDistance, 0, 0));
+                                        templist.Add(MPVSLocation - new XYZ(ColDistance, 0, 0));
                                         templist.Add(MPVSLocation);
                                     }
                                 }

@@ -176,5 +176,19 @@ namespace PridaLor.Tests
             AssertStraightRuns(cables["Cable_1307"]);
             AssertStraightRuns(cables["Cable_1308"]);
         }
+
+        [Fact]
+        public void AnUpperRightRunTurningOntoTheInvertersYRunsOnlyStraight()
+        {
+            // Above right of the inverter, 13051 steps towards a lead 30 feet above the inverter (a last lead follows at 10 feet)
+            // and turns onto the inverter's Y line: leftward from a single box, then rightward from the lead of a row of two.
+            foreach (var cables in new[] { RunWithBoxes(("13051", 200, 200), ("13061", 150, 30), ("13121", 5, 10)),
+                RunWithBoxes(("13051", 100, 200), ("13061", 150, 200), ("13121", 200, 30), ("13131", 5, 10)) })
+            {
+                IList<XYZ> points = Curve(cables["Cable_1305"]).Tessellate();
+                for (int i = 1; i < points.Count; i++)
+                    Assert.True(Math.Abs(points[i].X - points[i - 1].X) < 1e-6 || Math.Abs(points[i].Y - points[i - 1].Y) < 1e-6, points[i - 1] + " to " + points[i]);
+            }
+        }
     }
 }
