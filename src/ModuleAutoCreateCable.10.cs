@@ -24,13 +24,14 @@ namespace PridaLor
                 //行内最右边的PVcombiner设置列头IsTheHeadPvCombiner为true
                 //1.行数标记
                 double rowy = 0;
-                // Row numbering assumes LeftUpList is already ordered by Y. A new row starts when
-                // Y jumps by more than half of RowMinestDistance from the previous item. For
-                // example, with a value of 10, items at Y 0, 3 and 12 get row numbers 1, 1 and 2.
+                // Row numbering assumes LeftUpList is already ordered by Y. The first item always
+                // opens row 1; then a new row starts when Y jumps by more than half of
+                // RowMinestDistance from the previous item. For example, with a value of 10,
+                // items at Y 0, 3 and 12 get row numbers 1, 1 and 2.
                 int rownum = 0;
                 foreach (var pvcombiner in LeftUpList)
                 {
-                    if (Math.Abs(pvcombiner.MPVSLocation.Y - rowy) > RowMinestDistance / 2)
+                    if (rownum == 0 || Math.Abs(pvcombiner.MPVSLocation.Y - rowy) > RowMinestDistance / 2.0)
                     {
                         rowy = pvcombiner.MPVSLocation.Y;
                         rownum = rownum + 1;
@@ -609,8 +610,8 @@ namespace PridaLor
             Family interfamily = null;
             Transaction newTransaction = new Transaction(Revit_Doc, "SettingInstance");
             newTransaction.Start();
-            // LoadFamily leaves interfamily null when the load does not happen, and then the open
-            // transaction is never committed.
+            // LoadFamily leaves interfamily null when the load does not happen, and then the
+            // transaction is rolled back.
             Revit_Doc.LoadFamily(TempPath + rfaFile, LoadOptions, out interfamily);
             if (interfamily != null)
             {
@@ -635,6 +636,10 @@ namespace PridaLor
                 {
                 }
                 newTransaction.Commit();
+            }
+            else
+            {
+                newTransaction.RollBack();
             }
         }
 
