@@ -184,11 +184,7 @@ namespace PridaLor.Tests
             // and turns onto the inverter's Y line: leftward from a single box, then rightward from the lead of a row of two.
             foreach (var cables in new[] { RunWithBoxes(("13051", 200, 200), ("13061", 150, 30), ("13121", 5, 10)),
                 RunWithBoxes(("13051", 100, 200), ("13061", 150, 200), ("13121", 200, 30), ("13131", 5, 10)) })
-            {
-                IList<XYZ> points = Curve(cables["Cable_1305"]).Tessellate();
-                for (int i = 1; i < points.Count; i++)
-                    Assert.True(Math.Abs(points[i].X - points[i - 1].X) < 1e-6 || Math.Abs(points[i].Y - points[i - 1].Y) < 1e-6, points[i - 1] + " to " + points[i]);
-            }
+                AssertStraightRuns(cables["Cable_1305"]);
         }
     }
 }
