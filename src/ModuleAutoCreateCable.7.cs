@@ -566,11 +566,10 @@ namespace PridaLor
                     {
                         List<MPVSClass> FindRightListFirst = new List<MPVSClass>();
                         double Recordyy = aimclass[i].MPVSLocation.Y, Recordxx = aimclass[i].MPVSLocation.X;
-                        // A string that is not the lead first goes to the last string of its row.
-                        // Which string that is depends on the order in LeftUpList.
+                        // A string that is not the lead first goes to the lead of its row.
                         if (aimclass[i].IsTheHeadPvCombiner == false)
                         {
-                            FindRightListFirst.Add(aimclass[aimclass.Count - 1]);
+                            FindRightListFirst.Add(aimclass.Find(m => m.IsTheHeadPvCombiner));
                         }
                         foreach (MPVSClass pvantithisrow in LeftUpList)
                         {

@@ -505,11 +505,11 @@ namespace PridaLor
                         double mmarker1;
                         marker1 = OneRowClass[k].MPVSLocation.Y;
                         mmarker1 = OneRowClass[k].MPVSLocation.X;
-                        // A box that is not the lead first heads to the last box of the row in
-                        // list order, and after that follows the lead-box chain.
+                        // A box that is not the lead first heads to the lead of the row, and after
+                        // that follows the lead-box chain.
                         if (!OneRowClass[k].IsTheHeadPvCombiner)
                         {
-                            NextMPVSList.Add(OneRowClass[OneRowClass.Count - 1]);
+                            NextMPVSList.Add(OneRowClass.Find(m => m.IsTheHeadPvCombiner));
                         }
                         #region 确定纵向每行的最终要连接的排汇柜
                         foreach (MPVSClass mclass in RightUpList)

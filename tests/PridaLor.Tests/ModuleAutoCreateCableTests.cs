@@ -171,10 +171,18 @@ namespace PridaLor.Tests
         {
             // Upper left leads 1307 (one in its row), 1308 and 1312 stepping west; 1308 lies within 10 m of the inverter's Y.
             AssertStraightRuns(RunWithBoxes(("13071", -60, 100), ("13081", -70, 30), ("13121", -80, 0))["Cable_1307"]);
-            // A row of 1307 (its lead) and 1308, then the leads 1312, within 10 m of the inverter's Y, and 1313 stepping east.
+            // The lead of a row of 1307 and 1308, then the leads 1312, within 10 m of the inverter's Y, and 1313 stepping east.
             var cables = RunWithBoxes(("13071", -120, 100), ("13081", -100, 100), ("13121", -90, 30), ("13131", -80, 0));
             AssertStraightRuns(cables["Cable_1307"]);
-            AssertStraightRuns(cables["Cable_1308"]);
+        }
+
+        [Fact]
+        public void ABoxBesideItsUpperRowsLeadGoesThroughTheLeadWhateverTheirOrder()
+        {
+            // Rows of two above the inverter whose lead (the smaller X) lies 2 feet higher, so that it comes first in the list.
+            var cables = RunWithBoxes(("13071", -90, 62), ("13081", -50, 60), ("13051", 80, 62), ("13061", 130, 60));
+            Assert.Contains(Curve(cables["Cable_1308"]).Tessellate(), p => Math.Abs(p.X + 90) < 1e-6);
+            Assert.Contains(Curve(cables["Cable_1306"]).Tessellate(), p => Math.Abs(p.X - 80) < 1e-6);
         }
 
         [Fact]
