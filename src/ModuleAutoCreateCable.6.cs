@@ -334,12 +334,10 @@ namespace PridaLor
                             List<MPVSClass> NextRowList = new List<MPVSClass>();
                             double nextCompY = AllPvMPVSinthisRow[j].MPVSLocation.Y;
                             double nextCompX = AllPvMPVSinthisRow[j].MPVSLocation.X;
-                            // A non-head combiner first heads for the last combiner of its own
-                            // row's list, which comes last in RightDownList order among that row's
-                            // members.
+                            // A non-head combiner first heads for the head of its own row.
                             if (AllPvMPVSinthisRow[j].IsTheHeadPvCombiner==false)
                             {
-                                NextRowList.Add(AllPvMPVSinthisRow[AllPvMPVSinthisRow.Count-1]);
+                                NextRowList.Add(AllPvMPVSinthisRow.Find(m => m.IsTheHeadPvCombiner));
                             }
                             foreach (MPVSClass mPVS in RightDownList)
                             {
