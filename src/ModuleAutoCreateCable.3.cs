@@ -414,9 +414,8 @@ namespace PridaLor
                                 pointracks.Add(MPVSLocation);
                             }
 
-                            // The cable name uses characters 0 to 3 of MPVSCode. The branches for
-                            // rows with several boxes use characters 1 to 4 instead. The code must
-                            // be at least 4 characters long here and 5 there, or Substring throws.
+                            // The cable name uses characters 0 to 3 of MPVSCode, as in the branches
+                            // for rows with several boxes. A shorter code makes Substring throw.
                             string parraName = "Cable_" + NowRowMPVSClassList[0].MPVSCode.Substring(0, 4);
                             // Depth is computed from the flat route, and both the flat and the
                             // depth-adjusted point lists are passed on to draw the line.

@@ -768,9 +768,7 @@ namespace PridaLor
                             CableXYZ.Add(MPVSLocation);
                         }
 
-                        // Takes four characters starting at index 1, unlike the single-box branch,
-                        // which starts at index 0. The code must be at least 5 characters long
-                        // here.
+                        // Takes the first four characters, as the single-box branch does.
                         string factory = "Cable_" + rowList[rowi].MPVSCode.Substring(0, 4);
                         List<XYZ> caloffset = CaculateDepth(Revit_Doc, CableXYZ, CableDepth, MinestDistance);
                         CreateRfaLine(Revit_Doc, factory, CableXYZ, caloffset);

@@ -707,8 +707,8 @@ namespace PridaLor
                                 CableXYZList.Add(cutXYZ);
                                 CableXYZList.Add(MPVSLocation);
                             }
-                            // The name uses four characters of the code starting at index 1.
-                            // Substring throws if MPVSCode is shorter than 5 characters.
+                            // The name uses the first four characters of the code. Substring
+                            // throws if MPVSCode is shorter than 4 characters.
                             string name = "Cable_" + itemptr.MPVSCode.Substring(0, 4);
                             // Each box's cable is given burial depth and drawn on its own. Boxes
                             // in the same row therefore get separate cables that can overlap along

@@ -352,8 +352,8 @@ namespace PridaLor
                                     templist.Add(newpointy);
                                     templist.Add(MPVSLocation);
                                 }
-                                // This uses four characters starting at index 1, so MPVSCode must
-                                // have at least five characters here.
+                                // This uses the first four characters, so MPVSCode must have at
+                                // least four characters here.
                                 string templetname = "Cable_" + temlist[tem].MPVSCode.Substring(0, 4);
                                 List<XYZ> templistb = CaculateDepth(Revit_Doc, templist, CableDepth, MinestDistance);
                                 
