@@ -543,9 +543,8 @@ namespace PridaLor
                                 }
                                 else
                                 {
-                                    // Both branches build the same corner (EndPoint.X, inverter
-                                    // Y), so this final approach always moves along Y first.
-                                    XYZ last = new XYZ(EndPoint.X, MPVSLocation.Y, EndPoint.Z);
+                                    // As for a single box, the corner is (inverter X, EndPoint.Y).
+                                    XYZ last = new XYZ(MPVSLocation.X, EndPoint.Y, EndPoint.Z);
                                     pointracks.Add(last);
                                     pointracks.Add(MPVSLocation);
                                 }
@@ -684,9 +683,9 @@ namespace PridaLor
                                 }
                                 else
                                 {
-                                    // As in the head branch, both final approaches move along Y
-                                    // first.
-                                    XYZ last = new XYZ(EndPoint.X, MPVSLocation.Y, EndPoint.Z);
+                                    // As in the head branch, the corner is (inverter X,
+                                    // EndPoint.Y).
+                                    XYZ last = new XYZ(MPVSLocation.X, EndPoint.Y, EndPoint.Z);
                                     pointracks.Add(last);
                                     pointracks.Add(MPVSLocation);
                                 }
