@@ -33,14 +33,7 @@ namespace PridaLor.Tests
         }
 
         /// <summary>A fresh labels.xml, changed by edit.</summary>
-        static string Model(Action<XElement> edit)
-        {
-            string path = RevitRun.Model("labels.xml");
-            XElement model = XElement.Load(path);
-            edit(model);
-            model.Save(path);
-            return path;
-        }
+        static string Model(Action<XElement> edit) => RevitRun.Model("labels.xml", edit);
 
         /// <summary>labels.xml without "2.5mm Arial" (its only text type renamed) and with a user's note in the ground plan.</summary>
         static void NoArialAndAUserNote(XElement model)

@@ -69,10 +69,7 @@ namespace PridaLor.Tests
         /// <summary>Runs the command on models/cables.xml as edit changes it; the cables left, by family name.</summary>
         static Dictionary<string, FamilyInstance> RunOn(Action<XElement> edit)
         {
-            string model = RevitRun.Model("cables.xml");
-            XElement x = XElement.Load(model);
-            edit(x);
-            x.Save(model);
+            string model = RevitRun.Model("cables.xml", edit);
             Document doc;
             Assert.Equal(Result.Succeeded, RevitRun.Execute(new ModuleAutoCreateCable(), model, "10\n", out doc));
             return new FilteredElementCollector(RevitRun.Open(model)).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()

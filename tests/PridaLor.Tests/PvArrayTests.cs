@@ -35,16 +35,12 @@ namespace PridaLor.Tests
         static void Click(Form f, string button) => ((Button)f.Controls[button]).PerformClick();
 
         /// <summary>A copy of the model, made to show a floor plan, to name no topography 地形, or to lack the 安装 binding.</summary>
-        static string Model(string name, string edit)
+        static string Model(string name, string edit) => RevitRun.Model(name, m =>
         {
-            string path = RevitRun.Model(name);
-            XElement m = XElement.Load(path);
             if (edit == "plan") { m.Add(XElement.Parse("<element id=\"20\" class=\"ViewPlan\" name=\"p\" viewType=\"FloorPlan\" level=\"1\" />")); m.SetAttributeValue("activeView", 20); }
             if (edit == "noTopo") foreach (var p in m.Descendants("p").Where(p => (string)p.Attribute("n") == "名称")) p.Value = "草地";
             if (edit == "noKey") m.Element("binding").Remove();
-            m.Save(path);
-            return path;
-        }
+        });
 
         /// <summary>Runs the command, answering each form that opens (a message box is closed unless answer takes it).</summary>
         static Result Run(IExternalCommand command, string path, string picks, Func<Form, bool> answer, out Document doc)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -19,6 +20,16 @@ namespace PridaLor.Tests
             string path = Path.Combine(Path.GetTempPath(), "PridaLorTests", Guid.NewGuid().ToString("N"), name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "models", name), path);
+            return path;
+        }
+
+        /// <summary>A fresh copy of models/name, changed by edit.</summary>
+        public static string Model(string name, Action<XElement> edit)
+        {
+            string path = Model(name);
+            XElement model = XElement.Load(path);
+            edit(model);
+            model.Save(path);
             return path;
         }
 

@@ -134,14 +134,7 @@ namespace PridaLor.Tests
         }
 
         /// <summary>A fresh trackers.xml, changed by edit.</summary>
-        static string EditedModel(System.Action<System.Xml.Linq.XElement> edit)
-        {
-            string path = RevitRun.Model("trackers.xml");
-            var model = System.Xml.Linq.XElement.Load(path);
-            edit(model);
-            model.Save(path);
-            return path;
-        }
+        static string EditedModel(System.Action<System.Xml.Linq.XElement> edit) => RevitRun.Model("trackers.xml", edit);
 
         static System.Xml.Linq.XElement Element(System.Xml.Linq.XElement model, string id) =>
             model.Elements("element").Single(e => (string)e.Attribute("id") == id);
