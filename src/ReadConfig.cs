@@ -84,17 +84,17 @@ namespace PridaLor
                                         XmlNode pvpSingleNode = pvpNode.SelectSingleNode("PType");
                                         if (pvpSingleNode != null)
                                         {
-                                            pvp.PType = pvpSingleNode.InnerText.ToString();
+                                            pvp.PType = pvpSingleNode.InnerText;
                                         }
                                         pvpSingleNode = pvpNode.SelectSingleNode("Name");
                                         if (pvpSingleNode != null)
                                         {
-                                            pvp.Name = pvpSingleNode.InnerText.ToString();
+                                            pvp.Name = pvpSingleNode.InnerText;
                                         }
                                         pvpSingleNode = pvpNode.SelectSingleNode("FamilyName");
                                         if (pvpSingleNode != null)
                                         {
-                                            pvp.FamilyName = pvpSingleNode.InnerText.ToString();
+                                            pvp.FamilyName = pvpSingleNode.InnerText;
                                         }
                                         pvpSingleNode = pvpNode.SelectSingleNode("W");
                                         if (pvpSingleNode != null)
@@ -189,12 +189,12 @@ namespace PridaLor
                                             // The text is stored exactly as read, even when it is
                                             // not one of the options in CDirections. The same
                                             // holds for OutDirection and PType.
-                                            pvp.CDirection = pvpSingleNode.InnerText.ToString();
+                                            pvp.CDirection = pvpSingleNode.InnerText;
                                         }
                                         pvpSingleNode = pvpNode.SelectSingleNode("OutDirection");
                                         if (pvpSingleNode != null)
                                         {
-                                            pvp.OutDirection = pvpSingleNode.InnerText.ToString();
+                                            pvp.OutDirection = pvpSingleNode.InnerText;
                                         }
                                         ret.Add(pvp);
                                         pvp = null;
