@@ -50,11 +50,11 @@ namespace PridaLor
                         // Only the first pvps element is read, and any later ones are ignored.
                         if (xmlList != null && xmlList.Count > 0)
                         {
-                            XmlNode xmlNodeList = xmlList.Item(0);
+                            XmlNode pvpsNode = xmlList.Item(0);
 
-                            if (xmlNodeList.Attributes != null && xmlNodeList.Attributes.GetNamedItem("count") != null)
+                            if (pvpsNode.Attributes != null && pvpsNode.Attributes.GetNamedItem("count") != null)
                             {
-                                string s = xmlNodeList.Attributes["count"].Value;
+                                string s = pvpsNode.Attributes["count"].Value;
 
                                 // A count of only spaces, tabs or line breaks counts as missing,
                                 // so null is returned. Convert.ToInt32 is still given the raw
@@ -69,7 +69,7 @@ namespace PridaLor
                                     // them are skipped. A count larger than the number of
                                     // elements makes Item return null, and the next
                                     // SelectSingleNode throws.
-                                    XmlNodeList tnList = xmlNodeList.SelectNodes("*");
+                                    XmlNodeList tnList = pvpsNode.SelectNodes("*");
                                     int n = Convert.ToInt32(s);
 
 
@@ -244,16 +244,16 @@ namespace PridaLor
                         if (xmlList != null && xmlList.Count > 0)
                         {
                             // Only the first pvpcomponents element is read.
-                            XmlNode xmlNodeList = xmlList.Item(0);
+                            XmlNode pvpComponentsNode = xmlList.Item(0);
 
-                            if (xmlNodeList.Attributes != null && xmlNodeList.Attributes.GetNamedItem("count") != null)
+                            if (pvpComponentsNode.Attributes != null && pvpComponentsNode.Attributes.GetNamedItem("count") != null)
                             {
-                                string s = xmlNodeList.Attributes["count"].Value;
+                                string s = pvpComponentsNode.Attributes["count"].Value;
 
                                 if (removeblank(s) != null && removeblank(s) != "")
                                 {
                                     ret = new List<PvpComponent>();
-                                    XmlNodeList tnList = xmlNodeList.SelectNodes("*");
+                                    XmlNodeList tnList = pvpComponentsNode.SelectNodes("*");
                                     // As with arrays, only element children are taken, and extra
                                     // elements past the count are skipped.
                                     int n = Convert.ToInt32(s);
