@@ -25,10 +25,9 @@ namespace PridaLor
             if (File.Exists(RecoderPath))
             {
                 StreamReader read = new StreamReader(RecoderPath, System.Text.Encoding.Default);
-                string paramater = read.ReadLine();
                 // An empty file gives null here, so "" is used and Split yields a single empty
                 // field.
-                oldparameter = paramater ?? "";
+                oldparameter = read.ReadLine() ?? "";
                 string[] array = oldparameter.Split('&');
                 // With fewer than three fields, the designer default of 36 stays in the angle box.
                 if (array.Length > 2)
