@@ -48,7 +48,7 @@ namespace PridaLor
                     {
                         try
                         {
-                            LiYongXiShuExcel.Add(file.Name.ToString());
+                            LiYongXiShuExcel.Add(file.Name);
                         }
                         catch { }
                     }
@@ -165,7 +165,7 @@ namespace PridaLor
                                 Transaction trans = new Transaction(doc, "createflexducttype");
                                 trans.Start();
                                 FlexDuctType ducttypeNew = fdt.Duplicate("电缆") as FlexDuctType;
-                                flexDuctTypeInView = ducttypeNew as FlexDuctType;
+                                flexDuctTypeInView = ducttypeNew;
                                 trans.Commit();
                                 break;
                             }
@@ -283,7 +283,7 @@ namespace PridaLor
 
                 #region 放置电缆
                     double LenOfNiBianQi = 0;
-                    XYZ NiBianQi_Point = ((NiBianQi as FamilyInstance).Location as LocationPoint).Point;
+                    XYZ NiBianQi_Point = (NiBianQi.Location as LocationPoint).Point;
                     // The inverter route drops 10 ft below the picked point, runs in Y to the
                     // inverter's Y, then crosses to 10 ft below the inverter and rises to it.
                     XYZ NewBallPoint = new XYZ(WhereIsPut.X, WhereIsPut.Y, WhereIsPut.Z - 10);
@@ -378,7 +378,7 @@ namespace PridaLor
                     
                     string dirction = "";
                     //设置接驳点的长度
-                    XYZ xiangliang = ((List_AllSydeTia[i] as FamilyInstance).Location as LocationPoint).Point - WhereIsPut;
+                    XYZ xiangliang = (List_AllSydeTia[i].Location as LocationPoint).Point - WhereIsPut;
                     //判断光伏板的族是几排
                     string paiNumberReal = List_AllSydeTia[i].Symbol.Family.Name;
                     // The family name is split on '_' and its last segment is read. The first
@@ -459,7 +459,7 @@ namespace PridaLor
                         // 2000 gives the threshold 2000/2/304.8 + 2000/4/304.8 ≈ 3.28 + 1.64 =
                         // 4.92 ft.
                         double DuCang_1 = Convert.ToDouble(List_AllSydeTia[i].Symbol.Family.Name.Split('_')[3]);
-                        XYZ Sydetia_locationpoint = ((List_AllSydeTia[i] as FamilyInstance).Location as LocationPoint).Point;
+                        XYZ Sydetia_locationpoint = (List_AllSydeTia[i].Location as LocationPoint).Point;
                         XYZ Sydetia_locationpoint_bbox_max = List_AllSydeTia_BBox.Max;
                         List<GeometryObject> List_AllSydeTia_BBox_Object = new List<GeometryObject> { };
                         Autodesk.Revit.DB.Options option = new Autodesk.Revit.DB.Options();
@@ -497,7 +497,7 @@ namespace PridaLor
                             {
                                 if ((List_AllSydeTia_BBox_Object[a] as Solid) != null && ((Solid)List_AllSydeTia_BBox_Object[a]).Faces.Size > 0)
                                 {
-                                    foreach (Face f in (((Solid)List_AllSydeTia_BBox_Object[a]) as Solid).Faces)
+                                    foreach (Face f in ((Solid)List_AllSydeTia_BBox_Object[a]).Faces)
                                     {
 
                                         // A usable face has more than 5 square feet of area and a
@@ -598,7 +598,7 @@ namespace PridaLor
                             {
                                 if ((List_AllSydeTia_BBox_Object[a] as Solid) != null && ((Solid)List_AllSydeTia_BBox_Object[a]).Faces.Size > 0)
                                 {
-                                    foreach (Face f in (((Solid)List_AllSydeTia_BBox_Object[a]) as Solid).Faces)
+                                    foreach (Face f in ((Solid)List_AllSydeTia_BBox_Object[a]).Faces)
                                     {
                                         if (f.Area > 5 && Math.Abs(-1 - (f as PlanarFace).FaceNormal.Z) < 0.6)
                                         {
