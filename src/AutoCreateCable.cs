@@ -164,8 +164,7 @@ namespace PridaLor
                             {
                                 Transaction trans = new Transaction(doc, "createflexducttype");
                                 trans.Start();
-                                FlexDuctType ducttypeNew = fdt.Duplicate("电缆") as FlexDuctType;
-                                flexDuctTypeInView = ducttypeNew;
+                                flexDuctTypeInView = fdt.Duplicate("电缆") as FlexDuctType;
                                 trans.Commit();
                                 break;
                             }
@@ -191,8 +190,7 @@ namespace PridaLor
                         {
                             Transaction transMepSystemNew = new Transaction(doc, "Mepsystemtype");
                             transMepSystemNew.Start();
-                            MEPSystemType newMepSystemType = mepsystemtype.Duplicate("电缆敷设") as MEPSystemType;
-                            mepsystemtypeNew = newMepSystemType;
+                            mepsystemtypeNew = mepsystemtype.Duplicate("电缆敷设") as MEPSystemType;
                             transMepSystemNew.Commit();
                             break;
                         }
