@@ -582,7 +582,7 @@ namespace PridaLor
                 for (int i = 0; i < sa.Count; i++)
                 {
                     XYZ newPoint = sa[i];
-                    ReferencePoint pRp = templateInstanceDocument.FamilyCreate.NewReferencePoint(newPoint) as ReferencePoint;
+                    ReferencePoint pRp = templateInstanceDocument.FamilyCreate.NewReferencePoint(newPoint);
                     aRefPtArray.Append(pRp);
                 }
                 createSplineLine.Commit();
@@ -593,10 +593,10 @@ namespace PridaLor
                 // NewCurveByPoints needs at least two reference points; a route reduced below that
                 // by the filters fails here.
                 CurveByPoints cbp = templateInstanceDocument.FamilyCreate.NewCurveByPoints(aRefPtArray);
-                HermiteSpline hs = (cbp as CurveElement).GeometryCurve as HermiteSpline;
+                HermiteSpline hs = cbp.GeometryCurve as HermiteSpline;
                 // The length is in internal feet and is read before the family is saved, so the
                 // value written later is the spline's own length.
-                splineLength = (hs as Curve).ApproximateLength;
+                splineLength = hs.ApproximateLength;
                 settingInstance.Commit();
                 SaveAsOptions oSaveAs = new SaveAsOptions();
                 oSaveAs.OverwriteExistingFile = true;
