@@ -99,8 +99,8 @@ namespace PridaLor
                         if (interList[0].IsTheHeadPvCombiner)
                         {
                             List<MPVSClass> UpThreeList = new List<MPVSClass>();
-                            double minestx = interList[0].MPVSLocation.Y;
-                            double minestxx = interList[0].MPVSLocation.X;
+                            double lastRowY = interList[0].MPVSLocation.Y;
+                            double lastRowX = interList[0].MPVSLocation.X;
                             foreach (var item in LeftUpList)
                             {
                                 //LeftUp
@@ -110,10 +110,10 @@ namespace PridaLor
                                     // RowDistance of the last accepted point and whose X lies
                                     // within NextHorDistance. Each accepted item moves the
                                     // reference point, so the items are chained one after another.
-                                    if ((item.MPVSLocation.Y - minestx) < RowDistance && Math.Abs(item.MPVSLocation.X - minestxx) < NextHorDistance)
+                                    if ((item.MPVSLocation.Y - lastRowY) < RowDistance && Math.Abs(item.MPVSLocation.X - lastRowX) < NextHorDistance)
                                     {
-                                        minestx = item.MPVSLocation.Y;
-                                        minestxx = item.MPVSLocation.X;
+                                        lastRowY = item.MPVSLocation.Y;
+                                        lastRowX = item.MPVSLocation.X;
                                         // The outer test already requires IsTheHeadPvCombiner, so
                                         // this branch never runs and the item itself is added.
                                         if (!item.IsTheHeadPvCombiner)
@@ -123,8 +123,8 @@ namespace PridaLor
                                                 if (item.MPVSRowNumber == item1.MPVSRowNumber && item1.IsTheHeadPvCombiner)
                                                 {
                                                     UpThreeList.Add(item1);
-                                                    minestx = item1.MPVSLocation.Y;
-                                                    minestxx = item1.MPVSLocation.X;
+                                                    lastRowY = item1.MPVSLocation.Y;
+                                                    lastRowX = item1.MPVSLocation.X;
                                                     break;
                                                 }
                                             }
@@ -150,11 +150,11 @@ namespace PridaLor
                                     {
                                         if (pvcombiner.MPVSRowNumber > i && pvcombiner.IsTheHeadPvCombiner)
                                         {
-                                            if (Math.Abs(pvcombiner.MPVSLocation.Y - minestx) < RowDistance)
+                                            if (Math.Abs(pvcombiner.MPVSLocation.Y - lastRowY) < RowDistance)
                                             {
                                                 UpThreeList.Add(pvcombiner);
-                                                minestx = pvcombiner.MPVSLocation.Y;
-                                                minestxx = pvcombiner.MPVSLocation.X;
+                                                lastRowY = pvcombiner.MPVSLocation.Y;
+                                                lastRowX = pvcombiner.MPVSLocation.X;
                                             }
                                         }
                                     }
@@ -251,19 +251,19 @@ namespace PridaLor
                             if (interList[j].IsTheHeadPvCombiner)
                             {
                                 List<MPVSClass> UpThreeList = new List<MPVSClass>();
-                                double minestx = interList[j].MPVSLocation.Y;
-                                double minestxx = interList[j].MPVSLocation.X;
+                                double lastRowY = interList[j].MPVSLocation.Y;
+                                double lastRowX = interList[j].MPVSLocation.X;
                                 //从下列中寻找同列的符合条件的PVcombiner（列表）
                                 foreach (var item in LeftUpList)
                                 {
                                     //LeftUp
-                                    if (item.MPVSRowNumber > i && item.IsTheHeadPvCombiner && (Math.Abs(item.MPVSLocation.X - minestxx) < (NextHorDistance)))
+                                    if (item.MPVSRowNumber > i && item.IsTheHeadPvCombiner && (Math.Abs(item.MPVSLocation.X - lastRowX) < (NextHorDistance)))
                                     {
-                                        if ((item.MPVSLocation.Y - minestx) < RowDistance)
+                                        if ((item.MPVSLocation.Y - lastRowY) < RowDistance)
                                         {
                                             UpThreeList.Add(item);
-                                            minestx = item.MPVSLocation.Y;
-                                            minestxx = item.MPVSLocation.X;
+                                            lastRowY = item.MPVSLocation.Y;
+                                            lastRowX = item.MPVSLocation.X;
                                         }
                                     }
 
@@ -279,11 +279,11 @@ namespace PridaLor
                                         {
                                             if (pvcombiner.MPVSRowNumber > i && pvcombiner.IsTheHeadPvCombiner)
                                             {
-                                                if (Math.Abs(pvcombiner.MPVSLocation.Y - minestx) < RowDistance)
+                                                if (Math.Abs(pvcombiner.MPVSLocation.Y - lastRowY) < RowDistance)
                                                 {
                                                     UpThreeList.Add(pvcombiner);
-                                                    minestx = pvcombiner.MPVSLocation.Y;
-                                                    minestxx = pvcombiner.MPVSLocation.X;
+                                                    lastRowY = pvcombiner.MPVSLocation.Y;
+                                                    lastRowX = pvcombiner.MPVSLocation.X;
                                                 }
                                             }
                                         }
@@ -367,19 +367,19 @@ namespace PridaLor
                                     }
                                 }
                                 List<MPVSClass> UpThreeList = new List<MPVSClass>();
-                                double minestx = pagePVCOMBINER.MPVSLocation.Y;
-                                double minestxx = pagePVCOMBINER.MPVSLocation.X;
+                                double lastRowY = pagePVCOMBINER.MPVSLocation.Y;
+                                double lastRowX = pagePVCOMBINER.MPVSLocation.X;
                                 //从下列中寻找同列的符合条件的PVcombiner（列表）
                                 foreach (var item in LeftUpList)
                                 {
                                     //LeftUp
                                     if (item.MPVSRowNumber > i && item.IsTheHeadPvCombiner)
                                     {
-                                        if ((Math.Abs(item.MPVSLocation.Y - minestx) < RowDistance) && (Math.Abs(item.MPVSLocation.X - minestxx) < NextHorDistance))
+                                        if ((Math.Abs(item.MPVSLocation.Y - lastRowY) < RowDistance) && (Math.Abs(item.MPVSLocation.X - lastRowX) < NextHorDistance))
                                         {
                                             UpThreeList.Add(item);
-                                            minestx = item.MPVSLocation.Y;
-                                            minestxx = item.MPVSLocation.X;;
+                                            lastRowY = item.MPVSLocation.Y;
+                                            lastRowX = item.MPVSLocation.X;;
                                         }
                                     }
 
@@ -393,11 +393,11 @@ namespace PridaLor
                                         {
                                             if (pvcombiner.MPVSRowNumber > i && pvcombiner.IsTheHeadPvCombiner)
                                             {
-                                                if ((Math.Abs(pvcombiner.MPVSLocation.Y - minestx) < RowDistance )&& (Math.Abs(pvcombiner.MPVSLocation.X - minestxx) < NextHorDistance))
+                                                if ((Math.Abs(pvcombiner.MPVSLocation.Y - lastRowY) < RowDistance )&& (Math.Abs(pvcombiner.MPVSLocation.X - lastRowX) < NextHorDistance))
                                                 {
                                                     UpThreeList.Add(pvcombiner);
-                                                    minestx = pvcombiner.MPVSLocation.Y;
-                                                    minestxx = pvcombiner.MPVSLocation.X;
+                                                    lastRowY = pvcombiner.MPVSLocation.Y;
+                                                    lastRowX = pvcombiner.MPVSLocation.X;
                                                 }
                                             }
                                         }
