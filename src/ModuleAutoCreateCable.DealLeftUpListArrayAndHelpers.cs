@@ -65,18 +65,18 @@ namespace PridaLor
                         // The head of a row is its largest X, which is the rightmost combiner. An
                         // empty row gets no head.
                         double maxx = -9999999;
-                        MPVSClass mm=null;
+                        MPVSClass head=null;
                         foreach (var item in interList)
                         {
                             if (item.MPVSLocation.X > maxx)
                             {
                                  maxx = item.MPVSLocation.X;
-                                 mm = item;
+                                 head = item;
                             }
                         }
                         // Clearing earlier flags is left to the caller; a flag left set from an
                         // earlier pass would mark more than one head in a row.
-                        mm.IsTheHeadPvCombiner = true;
+                        head.IsTheHeadPvCombiner = true;
                     }
                 }
                 #endregion
@@ -357,18 +357,18 @@ namespace PridaLor
                                 // A combiner that is not the head routes from its row's head: the
                                 // search for higher heads starts at the head's position. If no
                                 // head is found, a default instance is used.
-                                MPVSClass pagePVCOMBINER = new MPVSClass();
+                                MPVSClass rowHead = new MPVSClass();
                                 foreach (var item in interList)
                                 {
                                     if (item.IsTheHeadPvCombiner)
                                     {
-                                        pagePVCOMBINER = item;
+                                        rowHead = item;
                                         break;
                                     }
                                 }
                                 List<MPVSClass> UpThreeList = new List<MPVSClass>();
-                                double lastRowY = pagePVCOMBINER.MPVSLocation.Y;
-                                double lastRowX = pagePVCOMBINER.MPVSLocation.X;
+                                double lastRowY = rowHead.MPVSLocation.Y;
+                                double lastRowX = rowHead.MPVSLocation.X;
                                 //从下列中寻找同列的符合条件的PVcombiner（列表）
                                 foreach (var item in LeftUpList)
                                 {
@@ -410,15 +410,15 @@ namespace PridaLor
                                     // With no heads above, the route goes horizontally to
                                     // ColDistance right of the row head. When the head is higher,
                                     // the route first rises to the head's Y.
-                                    if (pagePVCOMBINER.MPVSLocation.Y < interList[j].MPVSLocation.Y)
+                                    if (rowHead.MPVSLocation.Y < interList[j].MPVSLocation.Y)
                                     {
-                                        XYZ point1 = new XYZ(pagePVCOMBINER.MPVSLocation.X + ColDistance, interList[j].MPVSLocation.Y, interList[j].MPVSLocation.Z);
+                                        XYZ point1 = new XYZ(rowHead.MPVSLocation.X + ColDistance, interList[j].MPVSLocation.Y, interList[j].MPVSLocation.Z);
                                         RoutingXyz.Add(point1);
                                     }
                                     else
                                     {
-                                        RoutingXyz.Add(new XYZ(interList[j].MPVSLocation.X, pagePVCOMBINER.MPVSLocation.Y, interList[j].MPVSLocation.Z));
-                                        XYZ point2 = new XYZ(pagePVCOMBINER.MPVSLocation.X + ColDistance, RoutingXyz[RoutingXyz.Count - 1].Y, RoutingXyz[RoutingXyz.Count - 1].Z);
+                                        RoutingXyz.Add(new XYZ(interList[j].MPVSLocation.X, rowHead.MPVSLocation.Y, interList[j].MPVSLocation.Z));
+                                        XYZ point2 = new XYZ(rowHead.MPVSLocation.X + ColDistance, RoutingXyz[RoutingXyz.Count - 1].Y, RoutingXyz[RoutingXyz.Count - 1].Z);
                                         RoutingXyz.Add(point2);
                                     }
 
