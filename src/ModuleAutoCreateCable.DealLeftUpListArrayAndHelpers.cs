@@ -553,16 +553,16 @@ namespace PridaLor
                 // Second filter: a point closer than 0.3 feet to any point already kept is
                 // dropped, whatever the order. Reference points that nearly coincide would give a
                 // degenerate spline.
-                List<XYZ> sa = new List<XYZ>();
+                List<XYZ> keptPoints = new List<XYZ>();
                 for (int i = 0; i < NewRoutingXyz.Count; i++)
                 {
-                    XYZ siinte = NewRoutingXyz[i];
+                    XYZ candidate = NewRoutingXyz[i];
                     bool flaginter = false;
-                    if (sa.Count > 0)
+                    if (keptPoints.Count > 0)
                     {
-                        foreach (var item in sa)
+                        foreach (var item in keptPoints)
                         {
-                            double interDista = item.DistanceTo(siinte);
+                            double interDista = item.DistanceTo(candidate);
                             if (interDista < 0.3)
                             {
                                 flaginter = true;
@@ -571,17 +571,17 @@ namespace PridaLor
                         }
                         if (!flaginter)
                         {
-                            sa.Add(siinte);
+                            keptPoints.Add(candidate);
                         }
                     }
                     else
                     {
-                        sa.Add(siinte);
+                        keptPoints.Add(candidate);
                     }
                 }
-                for (int i = 0; i < sa.Count; i++)
+                for (int i = 0; i < keptPoints.Count; i++)
                 {
-                    XYZ newPoint = sa[i];
+                    XYZ newPoint = keptPoints[i];
                     ReferencePoint pRp = templateInstanceDocument.FamilyCreate.NewReferencePoint(newPoint);
                     aRefPtArray.Append(pRp);
                 }
