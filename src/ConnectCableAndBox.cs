@@ -64,7 +64,7 @@ namespace PridaLor
                         {
                             try
                             {
-                                LiYongXiShuExcel.Add(NextFile.Name.ToString());
+                                LiYongXiShuExcel.Add(NextFile.Name);
                             }
                             catch(Exception ex)
                             {
@@ -306,7 +306,7 @@ namespace PridaLor
                             {
                                 Transaction ts = new Transaction(doc, "DeleteCable");
                                 ts.Start();
-                                doc.Delete(dashedID as ElementId);
+                                doc.Delete(dashedID);
                                 ts.Commit();
                             }
                             
@@ -1088,7 +1088,7 @@ namespace PridaLor
                         for (int i = 1; i <= myworkSheet.Dimension.Rows; i++)
                         {
                             string temp1 = ((myworkSheet.Cells[i, 3]).Value).ToString();
-                            if (temp1 == ((hf as FamilyInstance).Id).ToString())//填入每一行的编号
+                            if (temp1 == (hf.Id).ToString())//填入每一行的编号
                             {
                                 temprow.Add(i);
                             }
