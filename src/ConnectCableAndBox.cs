@@ -148,9 +148,8 @@ namespace PridaLor
                             Transaction ts = new Transaction(doc, "createflexducttype");
                             ts.Start();
 
-                            FlexDuctType CST = flexduct.Duplicate("电缆") as FlexDuctType;
+                            FDT = flexduct.Duplicate("电缆") as FlexDuctType;
 
-                            FDT = CST;
                             ts.Commit();
                             break;
                         }
@@ -180,9 +179,8 @@ namespace PridaLor
                         Transaction ts = new Transaction(doc, "Mepsystemtype");
                             ts.Start();
 
-                            MEPSystemType CST = mepeagle.Duplicate("电缆敷设") as MEPSystemType;
+                            MST = mepeagle.Duplicate("电缆敷设") as MEPSystemType;
 
-                            MST = CST;
                             ts.Commit();
                             break;
                         }
