@@ -161,11 +161,11 @@ namespace PridaLor
                 FilteredElementCollector MEPTelementCollector = new FilteredElementCollector(doc);
                 FilteredElementCollector MEPTelementS = MEPTelementCollector.WherePasses(MEPelementClassFilter);
                 //findatype
-                foreach (MEPSystemType mepeagle in MEPTelementS)
+                foreach (MEPSystemType mepSystemType in MEPTelementS)
                 {
-                    if (mepeagle.Name.Contains("电缆敷设"))
+                    if (mepSystemType.Name.Contains("电缆敷设"))
                     {
-                        MST = mepeagle;
+                        MST = mepSystemType;
                         break;
                     }
                 }
@@ -173,13 +173,13 @@ namespace PridaLor
                 {
                     // Duplicates the first duct system type the collector returns under the name
                     // "电缆敷设".
-                    foreach (MEPSystemType mepeagle in MEPTelementS)
+                    foreach (MEPSystemType mepSystemType in MEPTelementS)
                     {
                        
                         Transaction ts = new Transaction(doc, "Mepsystemtype");
                             ts.Start();
 
-                            MST = mepeagle.Duplicate("电缆敷设") as MEPSystemType;
+                            MST = mepSystemType.Duplicate("电缆敷设") as MEPSystemType;
 
                             ts.Commit();
                             break;
@@ -997,9 +997,9 @@ namespace PridaLor
                                             {
                                                 if ((myworkSheet.Cells[j, 2]).Value != null)
                                                 {
-                                                    ElementId mymyId = new ElementId(Convert.ToInt32((myworkSheet.Cells[j, 2]).Value));
-                                                    Element tettes = doc.GetElement(mymyId);
-                                                    if (tettes == null)
+                                                    ElementId recordedCableId = new ElementId(Convert.ToInt32((myworkSheet.Cells[j, 2]).Value));
+                                                    Element recordedCable = doc.GetElement(recordedCableId);
+                                                    if (recordedCable == null)
                                                     {
                                                         (myworkSheet.Cells[j, 2]).Value = (FT.Id).ToString();
                                                         (myworkSheet.Cells[j, 3]).Value = (HuiLiuXiangID).ToString();
@@ -1192,15 +1192,15 @@ namespace PridaLor
         private static double GetMinestIntoPoints(XYZ OrgionPoint, XYZ minCJ, XYZ maxCJ)
         {
             double minvalue = 0;
-            double ddd = (minCJ.DistanceTo(OrgionPoint));
-            double ddd2 = (maxCJ.DistanceTo(OrgionPoint));
-            if (ddd < ddd2)
+            double distanceToMinCJ = (minCJ.DistanceTo(OrgionPoint));
+            double distanceToMaxCJ = (maxCJ.DistanceTo(OrgionPoint));
+            if (distanceToMinCJ < distanceToMaxCJ)
             {
-                minvalue = ddd;
+                minvalue = distanceToMinCJ;
             }
             else
             {
-                minvalue = ddd2;
+                minvalue = distanceToMaxCJ;
             }
 
             return minvalue;
