@@ -412,15 +412,13 @@ namespace PridaLor
                         {
                            if(Math.Abs(xyrr.X-MPVSLocation.X)>Math.Abs(xyrr.Y-MPVSLocation.Y))//水平，垂直
                             {
-                                XYZ kk = new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z);
-                                 CableXYZ.Add(kk);
+                                 CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
                                  CableXYZ.Add(MPVSLocation);
 
                             }
                            else 
                             {
-                                XYZ kk = new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z);
-                                CableXYZ.Add(kk);
+                                CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
                                 CableXYZ.Add(MPVSLocation);
 
                             }
@@ -429,15 +427,13 @@ namespace PridaLor
                         {
                             if (Math.Abs(xyrr.X - MPVSLocation.X) > Math.Abs(xyrr.Y - MPVSLocation.Y))//水平，垂直
                             {
-                                XYZ kk = new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z);
-                                CableXYZ.Add(kk);
+                                CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
                                 CableXYZ.Add(MPVSLocation);
 
                             }
                             else
                             {
-                                XYZ kk = new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z);
-                                CableXYZ.Add(kk);
+                                CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
                                 CableXYZ.Add(MPVSLocation);
                             }
                         }
@@ -757,14 +753,12 @@ namespace PridaLor
                         XYZ xyrr = CableXYZ[CableXYZ.Count - 1];
                         if (Math.Abs(xyrr.X - MPVSLocation.X) > Math.Abs(xyrr.Y - MPVSLocation.Y))//水平，垂直
                         {
-                            XYZ kk = new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z);
-                            CableXYZ.Add(kk);
+                            CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
                             CableXYZ.Add(MPVSLocation);
                         }
                         else
                         {
-                            XYZ kk = new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z);
-                            CableXYZ.Add(kk);
+                            CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
                             CableXYZ.Add(MPVSLocation);
                         }
 
