@@ -624,19 +624,17 @@ namespace PridaLor
                                         // the box's Y. Otherwise it first moves to the head's Y.
                                         if (TheHeadPv.MPVSLocation.Y > NowRowMPVSClassList[j].MPVSLocation.Y)
                                         {
-                                            XYZ pp = new XYZ(TheHeadPv.MPVSLocation.X - ColDistance, NowRowMPVSClassList[j].MPVSLocation.Y,
-                                                NowRowMPVSClassList[j].MPVSLocation.Z);
-                                            pointracks.Add(pp);
+                                            pointracks.Add(new XYZ(TheHeadPv.MPVSLocation.X - ColDistance, NowRowMPVSClassList[j].MPVSLocation.Y,
+                                                NowRowMPVSClassList[j].MPVSLocation.Z));
                                         }
                                         else
                                         {
                                             pointracks.Add(new XYZ(NowRowMPVSClassList[j].MPVSLocation.X,
                                                            TheHeadPv.MPVSLocation.Y,
                                                            NowRowMPVSClassList[j].MPVSLocation.Z));
-                                            XYZ pp = new XYZ(TheHeadPv.MPVSLocation.X - ColDistance,
+                                            pointracks.Add(new XYZ(TheHeadPv.MPVSLocation.X - ColDistance,
                                                            pointracks[pointracks.Count - 1].Y,
-                                                           pointracks[pointracks.Count - 1].Z);
-                                            pointracks.Add(pp);
+                                                           pointracks[pointracks.Count - 1].Z));
                                         }
                                     }
                                 }
