@@ -185,7 +185,7 @@ namespace PridaLor
                                     if (kk.X < kkss.X)
                                     {
                                         XYZ nextxyz = XYZ.Zero;
-                                        double kccdd = 9999999;
+                                        double nearestDistance = 9999999;
                                         MPVSClass Nextm = null;
                                         // Chooses the nearest head in a later row. Heads in the
                                         // last row of headList are excluded, so routing never
@@ -194,11 +194,11 @@ namespace PridaLor
                                         {
                                             if (m.MPVSRowNumber > rownumburbefore && m.IsTheHeadPvCombiner&&m.MPVSRowNumber != headList[headList.Count - 1].MPVSRowNumber)//第二排有两个开始
                                             {
-                                                double aa = m.MPVSLocation.DistanceTo(kk);
-                                                if (aa < kccdd)
+                                                double distance = m.MPVSLocation.DistanceTo(kk);
+                                                if (distance < nearestDistance)
                                                 {
                                                     rownumburbefore = m.MPVSRowNumber;
-                                                    kccdd = aa;
+                                                    nearestDistance = distance;
                                                     Nextm = m;
                                                     nextxyz = m.MPVSLocation;
                                                 }
@@ -292,17 +292,17 @@ namespace PridaLor
                                     if (kk.X > kkss.X)
                                     {
                                         XYZ nextxyz = XYZ.Zero;
-                                        double kccdd = 9999999;
+                                        double nearestDistance = 9999999;
                                         MPVSClass Nextm = null;
                                         foreach (MPVSClass m in headList)
                                         {
                                             if (m.MPVSRowNumber > rownumburbefore && m.IsTheHeadPvCombiner && m.MPVSRowNumber != headList[headList.Count - 1].MPVSRowNumber)//第二排有两个开始
                                             {
-                                                double aa = m.MPVSLocation.DistanceTo(kk);
-                                                if (aa < kccdd)
+                                                double distance = m.MPVSLocation.DistanceTo(kk);
+                                                if (distance < nearestDistance)
                                                 {
                                                     rownumburbefore = m.MPVSRowNumber;
-                                                    kccdd = aa;
+                                                    nearestDistance = distance;
                                                     Nextm = m;
                                                     nextxyz = m.MPVSLocation;
                                                 }
@@ -407,33 +407,33 @@ namespace PridaLor
                         }
                         // Closing legs: a vertical run to the inverter's Y, then a horizontal run
                         // to the inverter. Every branch below adds the same two points.
-                        XYZ xyrr = CableXYZ[CableXYZ.Count - 1];
-                        if (MPVSLocation.Y > xyrr.Y)  //垂直向上
+                        XYZ endPoint = CableXYZ[CableXYZ.Count - 1];
+                        if (MPVSLocation.Y > endPoint.Y)  //垂直向上
                         {
-                           if(Math.Abs(xyrr.X-MPVSLocation.X)>Math.Abs(xyrr.Y-MPVSLocation.Y))//水平，垂直
+                           if(Math.Abs(endPoint.X-MPVSLocation.X)>Math.Abs(endPoint.Y-MPVSLocation.Y))//水平，垂直
                             {
-                                 CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
+                                 CableXYZ.Add(new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z));
                                  CableXYZ.Add(MPVSLocation);
 
                             }
                            else 
                             {
-                                CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
+                                CableXYZ.Add(new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z));
                                 CableXYZ.Add(MPVSLocation);
 
                             }
                         }
                         else
                         {
-                            if (Math.Abs(xyrr.X - MPVSLocation.X) > Math.Abs(xyrr.Y - MPVSLocation.Y))//水平，垂直
+                            if (Math.Abs(endPoint.X - MPVSLocation.X) > Math.Abs(endPoint.Y - MPVSLocation.Y))//水平，垂直
                             {
-                                CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
+                                CableXYZ.Add(new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z));
                                 CableXYZ.Add(MPVSLocation);
 
                             }
                             else
                             {
-                                CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
+                                CableXYZ.Add(new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z));
                                 CableXYZ.Add(MPVSLocation);
                             }
                         }
@@ -544,7 +544,7 @@ namespace PridaLor
                                     if (kk.X < kkss.X)
                                     {
                                         XYZ nextxyz = XYZ.Zero;
-                                        double kccdd = 9999999;
+                                        double nearestDistance = 9999999;
                                         MPVSClass Nextm = null;
                                         foreach (MPVSClass m in headList)//判断最近的比他排数大的
                                         {
@@ -553,11 +553,11 @@ namespace PridaLor
                                             // row of the last head in the list.
                                             if (m.MPVSRowNumber > rownumburbefore && m.IsTheHeadPvCombiner && m.MPVSRowNumber != headList[headList.Count - 1].MPVSRowNumber)//第二排有两个开始
                                             {
-                                                double aa = m.MPVSLocation.DistanceTo(kk);
-                                                if (aa < kccdd)
+                                                double distance = m.MPVSLocation.DistanceTo(kk);
+                                                if (distance < nearestDistance)
                                                 {
                                                     rownumburbefore = m.MPVSRowNumber;
-                                                    kccdd = aa;
+                                                    nearestDistance = distance;
                                                     Nextm = m;
                                                     nextxyz = m.MPVSLocation;
                                                 }
@@ -654,17 +654,17 @@ namespace PridaLor
                                     if (kk.X > kkss.X)
                                     {
                                         XYZ nextxyz = XYZ.Zero;
-                                        double kccdd = 9999999;
+                                        double nearestDistance = 9999999;
                                         MPVSClass Nextm = null;
                                         foreach (MPVSClass m in headList)//判断最近的比他排数大的
                                         {
                                             if (m.MPVSRowNumber > rownumburbefore && m.IsTheHeadPvCombiner && m.MPVSRowNumber != headList[headList.Count - 1].MPVSRowNumber)//第二排有两个开始
                                             {
-                                                double aa = m.MPVSLocation.DistanceTo(kk);
-                                                if (aa < kccdd)
+                                                double distance = m.MPVSLocation.DistanceTo(kk);
+                                                if (distance < nearestDistance)
                                                 {
                                                     rownumburbefore = m.MPVSRowNumber;
-                                                    kccdd = aa;
+                                                    nearestDistance = distance;
                                                     Nextm = m;
                                                     nextxyz = m.MPVSLocation;
                                                 }
@@ -750,15 +750,15 @@ namespace PridaLor
                         }
                         // Closing legs as above: up or down to the inverter's Y at the current X,
                         // then across to the inverter.
-                        XYZ xyrr = CableXYZ[CableXYZ.Count - 1];
-                        if (Math.Abs(xyrr.X - MPVSLocation.X) > Math.Abs(xyrr.Y - MPVSLocation.Y))//水平，垂直
+                        XYZ endPoint = CableXYZ[CableXYZ.Count - 1];
+                        if (Math.Abs(endPoint.X - MPVSLocation.X) > Math.Abs(endPoint.Y - MPVSLocation.Y))//水平，垂直
                         {
-                            CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
+                            CableXYZ.Add(new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z));
                             CableXYZ.Add(MPVSLocation);
                         }
                         else
                         {
-                            CableXYZ.Add(new XYZ(xyrr.X, MPVSLocation.Y, xyrr.Z));
+                            CableXYZ.Add(new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z));
                             CableXYZ.Add(MPVSLocation);
                         }
 
