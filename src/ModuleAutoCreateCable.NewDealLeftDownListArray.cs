@@ -439,11 +439,11 @@ namespace PridaLor
                         }
                         // Cable names use the first four characters of the box code; MPVSCode must
                         // be at least 4 characters long.
-                        string factory = "Cable_" + rowList[0].MPVSCode.Substring(0, 4);
+                        string cableName = "Cable_" + rowList[0].MPVSCode.Substring(0, 4);
                         // Depths are worked out for the finished point list before any line is
                         // drawn, so the point list must be complete at this stage.
                         List<XYZ> caloffset=CaculateDepth(Revit_Doc, CableXYZ, CableDepth, MinestDistance);
-                        CreateRfaLine(Revit_Doc, factory, CableXYZ,caloffset);
+                        CreateRfaLine(Revit_Doc, cableName, CableXYZ,caloffset);
                     }
                 }
                 // Rows with several boxes: each box gets its own cable. Boxes that are not the
@@ -763,9 +763,9 @@ namespace PridaLor
                         }
 
                         // Takes the first four characters, as the single-box branch does.
-                        string factory = "Cable_" + rowList[rowi].MPVSCode.Substring(0, 4);
+                        string cableName = "Cable_" + rowList[rowi].MPVSCode.Substring(0, 4);
                         List<XYZ> caloffset = CaculateDepth(Revit_Doc, CableXYZ, CableDepth, MinestDistance);
-                        CreateRfaLine(Revit_Doc, factory, CableXYZ, caloffset);
+                        CreateRfaLine(Revit_Doc, cableName, CableXYZ, caloffset);
                     }
                 }
             }
