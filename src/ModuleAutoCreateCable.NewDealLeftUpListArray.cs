@@ -75,13 +75,13 @@ namespace PridaLor
                 {
                     // This start value must be larger than any real X. Otherwise claim stays null
                     // and the next assignment throws.
-                    double xxx = 9999999;
+                    double MinX = 9999999;
                     MPVSClass claim = null;
                     foreach (MPVSClass pvmodules in aimclass)
                     {
-                        if (pvmodules.MPVSLocation.X < xxx)
+                        if (pvmodules.MPVSLocation.X < MinX)
                         {
-                            xxx = pvmodules.MPVSLocation.X;
+                            MinX = pvmodules.MPVSLocation.X;
                             claim = pvmodules;
                         }
                     }
@@ -502,15 +502,15 @@ namespace PridaLor
                         // point's Y line, then along it to the collection point. For example, a
                         // last point of (50, 20) with the collection point at (10, 5) adds (50, 5)
                         // and then (10, 5). Both branches below add the same two points.
-                        XYZ fff = Pointlist2[Pointlist2.Count - 1];
+                        XYZ LastPoint = Pointlist2[Pointlist2.Count - 1];
 
 
 
-                        if (MPVSLocation.Y > fff.Y)//创上面最近的母线
+                        if (MPVSLocation.Y > LastPoint.Y)//创上面最近的母线
                         {
-                            if (Math.Abs(fff.X - MPVSLocation.X) > Math.Abs(fff.Y - MPVSLocation.Y))
+                            if (Math.Abs(LastPoint.X - MPVSLocation.X) > Math.Abs(LastPoint.Y - MPVSLocation.Y))
                             {
-                                XYZ NewZuiZhong2 = new XYZ(fff.X, MPVSLocation.Y, fff.Z);
+                                XYZ NewZuiZhong2 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
 
 
                                 Pointlist2.Add(NewZuiZhong2);
@@ -520,23 +520,23 @@ namespace PridaLor
                             }
                             else
                             {
-                                XYZ NewZuiZhong3 = new XYZ(fff.X, MPVSLocation.Y, fff.Z);
+                                XYZ NewZuiZhong3 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
                                 Pointlist2.Add(NewZuiZhong3);
                                 Pointlist2.Add(MPVSLocation);
                             }
                         }
                         else
                         {
-                            if (Math.Abs(fff.X - MPVSLocation.X) > Math.Abs(fff.Y - MPVSLocation.Y))
+                            if (Math.Abs(LastPoint.X - MPVSLocation.X) > Math.Abs(LastPoint.Y - MPVSLocation.Y))
                             {
-                                XYZ NewZuiZhong2 = new XYZ(fff.X, MPVSLocation.Y, fff.Z);
+                                XYZ NewZuiZhong2 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
 
                                 Pointlist2.Add(NewZuiZhong2);
                                 Pointlist2.Add(MPVSLocation);
                             }
                             else
                             {
-                                XYZ NewZuiZhong3 = new XYZ(fff.X, MPVSLocation.Y, fff.Z);
+                                XYZ NewZuiZhong3 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
                                 Pointlist2.Add(NewZuiZhong3);
                                 Pointlist2.Add(MPVSLocation);
                             }
@@ -895,18 +895,18 @@ namespace PridaLor
 
                         // Closing legs as above: go along Y to the collection point's line, then
                         // to the collection point. Both branches add the same points.
-                        XYZ fff = Pointlist3[Pointlist3.Count - 1];
+                        XYZ LastPoint = Pointlist3[Pointlist3.Count - 1];
 
-                        if (Math.Abs(fff.X - MPVSLocation.X) > Math.Abs(fff.Y - MPVSLocation.Y))
+                        if (Math.Abs(LastPoint.X - MPVSLocation.X) > Math.Abs(LastPoint.Y - MPVSLocation.Y))
                         {
-                            XYZ NewZuiZhong2 = new XYZ(fff.X, MPVSLocation.Y, fff.Z);
+                            XYZ NewZuiZhong2 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
 
                             Pointlist3.Add(NewZuiZhong2);
                             Pointlist3.Add(MPVSLocation);
                         }
                         else
                         {
-                            XYZ NewZuiZhong3 = new XYZ(fff.X, MPVSLocation.Y, fff.Z);
+                            XYZ NewZuiZhong3 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
                             Pointlist3.Add(NewZuiZhong3);
                             Pointlist3.Add(MPVSLocation);
                         }
