@@ -72,16 +72,16 @@ namespace PridaLor
                 }
                 if (OneRowClass.Count>1)
                 {
-                    double MinestDistance = 9999999;
+                    double MinX = 9999999;
                     MPVSClass HeadPvCombiner = null;
                     foreach (MPVSClass mclass in OneRowClass)
                     {
                         // The lead box of a row is the one with the smallest X, so the cable
                         // starts from the left end of the row. The start value of 9999999 assumes
                         // every X coordinate is below it.
-                        if (mclass.MPVSLocation.X < MinestDistance)
+                        if (mclass.MPVSLocation.X < MinX)
                         {
-                            MinestDistance = mclass.MPVSLocation.X;
+                            MinX = mclass.MPVSLocation.X;
                             HeadPvCombiner = mclass;
                         }
                     }
