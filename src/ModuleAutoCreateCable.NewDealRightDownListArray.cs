@@ -282,14 +282,12 @@ namespace PridaLor
                                 // vertical gap is the larger one, where it goes vertically first.
                                 if (Math.Abs(mpvsArray1.X - MPVSLocation.X) > Math.Abs(mpvsArray1.Y - MPVSLocation.Y))
                                 {
-                                    XYZ test = new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z);
-                                    cablelines.Add(test);
+                                    cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z));
                                     cablelines.Add(MPVSLocation);
                                 }
                                 else
                                 {
-                                    XYZ test = new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z);
-                                    cablelines.Add(test);
+                                    cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z));
                                     cablelines.Add(MPVSLocation);
                                 }
                             }
@@ -297,14 +295,12 @@ namespace PridaLor
                             {
                                 if (Math.Abs(mpvsArray1.X- MPVSLocation.X) > Math.Abs(mpvsArray1.Y - MPVSLocation.Y))
                                 {
-                                    XYZ test = new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z);
-                                    cablelines.Add(test);
+                                    cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z));
                                     cablelines.Add(MPVSLocation);
                                 }
                                 else
                                 {
-                                    XYZ test = new XYZ(mpvsArray1.X, MPVSLocation.Y, mpvsArray1.Z);
-                                    cablelines.Add(test);
+                                    cablelines.Add(new XYZ(mpvsArray1.X, MPVSLocation.Y, mpvsArray1.Z));
                                     cablelines.Add(MPVSLocation);
                                 }
                             }
@@ -640,14 +636,12 @@ namespace PridaLor
                             // vertical.
                             if (Math.Abs(mpvsArray1.X - MPVSLocation.X) > Math.Abs(mpvsArray1.Y - MPVSLocation.Y))
                             {
-                                XYZ test = new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z);
-                                cablelines.Add(test);
+                                cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z));
                                 cablelines.Add(MPVSLocation);
                             }
                             else
                             {
-                                XYZ test = new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z);
-                                cablelines.Add(test);
+                                cablelines.Add(new XYZ(MPVSLocation.X, mpvsArray1.Y, mpvsArray1.Z));
                                 cablelines.Add(MPVSLocation);
                             }
                             #endregion
