@@ -448,14 +448,12 @@ namespace PridaLor
                         // inverter's X at the end point's Y, so the last leg runs along Y.
                         if (Math.Abs(bcxyz.X - MPVSLocation.X) > Math.Abs(bcxyz.Y - MPVSLocation.Y))
                         {
-                            XYZ newdot = new XYZ(MPVSLocation.X, bcxyz.Y,bcxyz.Z);
-                            LineEndList.Add(newdot);
+                            LineEndList.Add(new XYZ(MPVSLocation.X, bcxyz.Y,bcxyz.Z));
                             LineEndList.Add(MPVSLocation);
                         }
                         else
                         {
-                            XYZ newdot = new XYZ(MPVSLocation.X, bcxyz.Y, bcxyz.Z);
-                            LineEndList.Add(newdot);
+                            LineEndList.Add(new XYZ(MPVSLocation.X, bcxyz.Y, bcxyz.Z));
                             LineEndList.Add(MPVSLocation);
                         }
                     }
@@ -466,14 +464,12 @@ namespace PridaLor
                         // the end point's X and the inverter's Y, so the last leg runs along X.
                         if (Math.Abs(bcxyz.X - MPVSLocation.X) > Math.Abs(bcxyz.Y - MPVSLocation.Y))
                         {
-                            XYZ newdot = new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z);
-                            LineEndList.Add(newdot);
+                            LineEndList.Add(new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z));
                             LineEndList.Add(MPVSLocation);
                         }
                         else
                         {
-                            XYZ newdot = new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z);
-                            LineEndList.Add(newdot);
+                            LineEndList.Add(new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z));
                             LineEndList.Add(MPVSLocation);
                         }
                     } 
@@ -800,14 +796,12 @@ namespace PridaLor
                             // In this branch the corner is always at the end point's X and the
                             // inverter's Y, whichever way the gap is larger. The last leg
                             // therefore always runs along X.
-                            XYZ newdot = new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z);
-                            LineEndList.Add(newdot);
+                            LineEndList.Add(new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z));
                             LineEndList.Add(MPVSLocation);
                         }
                         else
                         {
-                            XYZ newdot = new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z);
-                            LineEndList.Add(newdot);
+                            LineEndList.Add(new XYZ(bcxyz.X, MPVSLocation.Y, bcxyz.Z));
                             LineEndList.Add(MPVSLocation);
                         }
                         #endregion
