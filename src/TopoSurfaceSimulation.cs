@@ -107,8 +107,8 @@ namespace PridaLor
                     List<XYZ> xyzs = new List<XYZ>();
                     SunAndShadowSettings sunAndShadowSettings = document.ActiveView.SunAndShadowSettings;
                     //将开始时间和结束时间转换为分钟进行获取Index
-                    double startTiem = ((Convert.ToInt32(StartTime.Hour)) - 8) * 60 + Convert.ToInt32(StartTime.Minute);
-                    double endTime = ((Convert.ToInt32(EndTime.Hour)) - 8) * 60 + Convert.ToInt32(EndTime.Minute);
+                    double startTiem = (StartTime.Hour - 8) * 60 + StartTime.Minute;
+                    double endTime = (EndTime.Hour - 8) * 60 + EndTime.Minute;
                     // Defaults used when no frame time equals the chosen start or end: the first
                     // and the last frame.
                     int startInt = 1;
@@ -247,7 +247,7 @@ namespace PridaLor
                     double newS = Math.Round(s, 2);
 
                     #region 总面积
-                    double alldistY = Convert.ToDouble(CorrectTopoGraph.get_Parameter(BuiltInParameter.PROJECTED_SURFACE_AREA).AsDouble());
+                    double alldistY = CorrectTopoGraph.get_Parameter(BuiltInParameter.PROJECTED_SURFACE_AREA).AsDouble();
                     // The parameter is stored in square feet and converted to match the square
                     // metres from MeshSquare.
                     double y = UnitUtils.Convert(alldistY, DisplayUnitType.DUT_SQUARE_FEET, DisplayUnitType.DUT_SQUARE_METERS);
