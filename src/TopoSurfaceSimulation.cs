@@ -305,10 +305,8 @@ namespace PridaLor
                 try
                 {
                     index = i;
-                    List<XYZ> itemFaces = faces[i];
-                    ElementId id = materials1.Id;
 
-                    builder.AddFace(new TessellatedFace(itemFaces, id));
+                    builder.AddFace(new TessellatedFace(faces[i], materials1.Id));
                 }
                 catch (Exception)
                 {
@@ -377,8 +375,7 @@ namespace PridaLor
             double Azimuth = settings.GetFrameAzimuth(framecount);
             double lightAzimuth = 2 * Math.PI - Azimuth;
             Transform transformn = Transform.CreateRotation(XYZ.BasisZ, lightAzimuth);
-            XYZ lightA = transformn.OfVector(lightHeight);
-            sunlightDirection = lightA;
+            sunlightDirection = transformn.OfVector(lightHeight);
 
             return sunlightDirection;
         }
@@ -854,8 +851,7 @@ namespace PridaLor
                     // = d. With unit normals A = C = 1 and I = 1 - B².
                     double v1 = (C * d1 - B * d2) / I;
                     double v2 = (A * d2 - B * d1) / I;
-                    Autodesk.Revit.DB.XYZ r = v1 * nor1 + v2 * nor2;
-                    bb[0] = r;
+                    bb[0] = v1 * nor1 + v2 * nor2;
                     bb[1] = norr;
                 }
                 else
