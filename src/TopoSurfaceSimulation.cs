@@ -262,11 +262,11 @@ namespace PridaLor
                     #region 将地形面板进行隐藏
                     // The terrain is hidden in the active view so the coloured shapes drawn at the
                     // same place are visible.
-                    ICollection<ElementId> aa = new List<ElementId>();
-                    aa.Add(CorrectTopoGraph.Id);
+                    ICollection<ElementId> hideIds = new List<ElementId>();
+                    hideIds.Add(CorrectTopoGraph.Id);
                     Transaction t = new Transaction(document, "hideelement");
                     t.Start();
-                    document.ActiveView.HideElements(aa);
+                    document.ActiveView.HideElements(hideIds);
                     t.Commit();
                     #endregion
                     TopoSurfaceSimulationWindow.Activate();
