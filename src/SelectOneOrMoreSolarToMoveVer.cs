@@ -394,8 +394,7 @@ namespace PridaLor
             int y = 0;
             try
             {
-                ElementId materialId = materials1.Id;
-                builder.AddFace(new TessellatedFace(listUp, materialId));
+                builder.AddFace(new TessellatedFace(listUp, materials1.Id));
             }
             catch (Exception ex)
             {
@@ -415,8 +414,7 @@ namespace PridaLor
             try
             {
 
-                ElementId materialId = materials1.Id;
-                builder1.AddFace(new TessellatedFace(listDown, materialId));
+                builder1.AddFace(new TessellatedFace(listDown, materials1.Id));
             }
             catch (Exception ex)
             {
