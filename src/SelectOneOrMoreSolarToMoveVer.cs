@@ -458,8 +458,8 @@ namespace PridaLor
 
         public XYZ DrawPoint(Document doc, XYZ point, XYZ sundirection, View3D activeview)
         {
-            XYZ rayDirection = new XYZ(0, 0, 0);
-            XYZ rayOrigin = sundirection;
+            XYZ retval = new XYZ(0, 0, 0);
+            XYZ rayDirection = sundirection;
             ElementClassFilter ElevationPointfilter = new ElementClassFilter(typeof(TopographySurface));
 
             try
@@ -470,7 +470,7 @@ namespace PridaLor
                 // argument. Callers pass a straight-down vector, so this finds the terrain below
                 // the point. It returns the origin (0,0,0) when nothing is hit or the intersector
                 // throws.
-                ReferenceWithContext referenceclosest = referenceIntsec.FindNearest(point, rayOrigin.Normalize() * 999999999);
+                ReferenceWithContext referenceclosest = referenceIntsec.FindNearest(point, rayDirection.Normalize() * 999999999);
 
                 //判断选择的所有交点是否是地形表面对象。
                 if (null != referenceclosest)
@@ -484,7 +484,7 @@ namespace PridaLor
                         XYZ lineStartPont = startRef.GlobalPoint;
                         // The terrain hit is raised 3 feet here. This is a fixed offset, unlike
                         // the mounting height that DrawElvationPoint adds.
-                        rayDirection = lineStartPont + new XYZ(0, 0, 3);
+                        retval = lineStartPont + new XYZ(0, 0, 3);
 
                     }
                     catch (Exception eex)
@@ -499,7 +499,7 @@ namespace PridaLor
 
             }
 
-            return rayDirection;
+            return retval;
         }
 
         /// <summary>
@@ -513,8 +513,8 @@ namespace PridaLor
 
         public XYZ DrawElvationPoint(Document doc, XYZ point, XYZ sundirection, View3D activeview)
         {
-            XYZ rayDirection = null;
-            XYZ rayOrigin = sundirection;
+            XYZ retval = null;
+            XYZ rayDirection = sundirection;
             ElementClassFilter OpeningsFilter = new ElementClassFilter(typeof(TopographySurface));
 
             try
@@ -524,7 +524,7 @@ namespace PridaLor
 
                 // The origin is raised a further 999999 feet so the ray starts above any terrain.
                 // A miss throws below, so no corner falls at the origin.
-                ReferenceWithContext referenceclosest = referenceIntsec.FindNearest(point + new XYZ(0, 0, 999999), rayOrigin.Normalize());
+                ReferenceWithContext referenceclosest = referenceIntsec.FindNearest(point + new XYZ(0, 0, 999999), rayDirection.Normalize());
                 //判断选择的所有交点是否是地形表面对象。
                 if (null != referenceclosest)
                 {
@@ -537,7 +537,7 @@ namespace PridaLor
                         XYZ lineStartPont = startRef.GlobalPoint;
                         // Adds the mounting height to the terrain hit. pvModuleElvation must
                         // already be set, or it stays 0 and the panel rests on the ground.
-                        rayDirection = lineStartPont + new XYZ(0, 0, pvModuleElvation);
+                        retval = lineStartPont + new XYZ(0, 0, pvModuleElvation);
                     }
                     catch (Exception eex)
                     {
@@ -549,9 +549,9 @@ namespace PridaLor
             {
 
             }
-            if (rayDirection == null) throw new InvalidOperationException("光伏方阵超出地形表面");
+            if (retval == null) throw new InvalidOperationException("光伏方阵超出地形表面");
 
-            return rayDirection;
+            return retval;
         }
 
 
