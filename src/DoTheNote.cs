@@ -55,7 +55,7 @@ namespace PridaLor
 				FilteredElementCollector HuiLiuXiangCollector = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance));
 				foreach (Element v in HuiLiuXiangCollector)
 				{
-                        if (((Element) v as FamilyInstance).Symbol.Name.Contains("Ball_JiXianXiang"))
+                        if ((v as FamilyInstance).Symbol.Name.Contains("Ball_JiXianXiang"))
                         {
                             HuiLiuXiangList.Add(v as FamilyInstance);
                         }
@@ -77,7 +77,7 @@ namespace PridaLor
                     {
 						try
 						{
-							LiYongXiShuExcel.Add(NextFile.Name.ToString());
+							LiYongXiShuExcel.Add(NextFile.Name);
 				
 						}
 						  catch (Exception x)
@@ -169,7 +169,7 @@ namespace PridaLor
                                         }
                                     }
 
-									var OrgionPoint = ((((v as FamilyInstance).Location) as LocationPoint).Point);
+									var OrgionPoint = (((v.Location) as LocationPoint).Point);
 									{
 										if (SydeTiaLXList.Count != 0)
 										{
@@ -226,7 +226,7 @@ namespace PridaLor
                                         }
 										// A box with no tag value leaves its panels' tags
 										// unchanged.
-										var powerlj1 = (v as FamilyInstance).LookupParameter("标记").AsString();
+										var powerlj1 = v.LookupParameter("标记").AsString();
                         if (powerlj1 != null)
                         {
                             Transaction tran1 = new Transaction(doc, "SetHuiLiuXiangParameter");
@@ -310,7 +310,7 @@ namespace PridaLor
 					FilteredElementCollector notecollect = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance));
 					foreach (Element w in notecollect)
 					{
-                        if (((Element)w as FamilyInstance).Symbol.Name.Contains("光伏板"))
+                        if ((w as FamilyInstance).Symbol.Name.Contains("光伏板"))
                         {
                             NoteList.Add(w as FamilyInstance);
                         }
@@ -343,7 +343,7 @@ namespace PridaLor
                     {
 						Transaction tranAP = new Transaction(doc, "CopyTextNoteType");
 						tranAP.Start();
-						ProcessTE= (ElementTE as ElementType).Duplicate("光伏标记字体") as TextNoteType;
+						ProcessTE= ElementTE.Duplicate("光伏标记字体") as TextNoteType;
 						// Size is in Revit internal units (feet), about 6 mm.
 						ProcessTE.LookupParameter("文字大小").Set(0.02);
 						tranAP.Commit();
