@@ -125,9 +125,9 @@ namespace PridaLor
 							Indexs.Clear();
                             for (int i = 1; i <= xworkSheet.Dimension.Rows; i++)
                                 {
-                                    var Column1 = Convert.ToString(xworkSheet.Cells[i, 3].Value);
+                                    var Column3 = Convert.ToString(xworkSheet.Cells[i, 3].Value);
 
-                                    if (Column1 == v.Id.ToString())
+                                    if (Column3 == v.Id.ToString())
                                     {
 
                                         Indexs.Add(i);
@@ -247,16 +247,16 @@ namespace PridaLor
                                     // Tag is box tag + "0" + position, e.g. box "A1", third panel
                                     // gives "A103"; position 10 gives "A1010", since the "0" pad
                                     // is fixed.
-                                    var sweI = powerlj1 + "0" + (FlagTo + i).ToString();
-                                    SydeTiaLXList[i].LookupParameter("标记").Set(sweI);
+                                    var TagValue = powerlj1 + "0" + (FlagTo + i).ToString();
+                                    SydeTiaLXList[i].LookupParameter("标记").Set(TagValue);
                                 }
                                 // A family whose name ends in "_4..." takes two consecutive
                                 // numbers, e.g. "A103~04", and FlagTo shifts every later panel up
                                 // by one.
                                 if (FileCJ == "4")
                                 {
-                                    var sweI = powerlj1 + "0" + (FlagTo + i).ToString() + "~" + "0" + (FlagTo + i + 1).ToString();
-                                    SydeTiaLXList[i].LookupParameter("标记").Set(sweI);
+                                    var TagValue = powerlj1 + "0" + (FlagTo + i).ToString() + "~" + "0" + (FlagTo + i + 1).ToString();
+                                    SydeTiaLXList[i].LookupParameter("标记").Set(TagValue);
                                     FlagTo = FlagTo + 1;
                                 }
                             }
