@@ -389,8 +389,7 @@ namespace PridaLor
 								// Label sits 0.2 feet below the panel's insertion point in the
 								// plan's Y direction.
 								var Org = (f.Location as LocationPoint).Point - new XYZ(0, 0.2, 0);
-								var tt = f.LookupParameter("标记").AsString();
-								TextNote.Create(doc, doc.ActiveView.Id, Org, tt,ProcessTE.Id);
+								TextNote.Create(doc, doc.ActiveView.Id, Org, f.LookupParameter("标记").AsString(),ProcessTE.Id);
 
 							}
                         }
