@@ -66,7 +66,7 @@ namespace PridaLor
 
             Selection Revit_Selection = commandData.Application.ActiveUIDocument.Selection;
 
-            Autodesk.Revit.DB.View ActiveView = Revit_Doc.ActiveView as Autodesk.Revit.DB.View;
+            Autodesk.Revit.DB.View ActiveView = Revit_Doc.ActiveView;
 
             Reference SelectObject = Revit_Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, "选择一个组件作为道平单轴支架阵列模板");
 
@@ -129,7 +129,7 @@ namespace PridaLor
 
                 XYZ FirstLocationPoint = (Selected_Instance.Location as LocationPoint).Point;
 
-                BoundingBoxXYZ SelectedBox = Selected_Instance.get_BoundingBox(ActiveView as Autodesk.Revit.DB.View);
+                BoundingBoxXYZ SelectedBox = Selected_Instance.get_BoundingBox(ActiveView);
 
                 // The width is taken from the picked instance's bounding box X extent in the
                 // active view, so it includes the current tilt of the template.
