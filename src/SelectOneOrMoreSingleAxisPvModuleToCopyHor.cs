@@ -163,13 +163,13 @@ namespace PridaLor
 
                             Selected_FamilySymbol.Activate();
 
-                            XYZ old80 = FinalPlane.GetPlane().XVec;
+                            XYZ PlaneXVec = FinalPlane.GetPlane().XVec;
 
                             // The family is hosted on the reference plane at Orgin, which
                             // GetFourPointOfSolarLevel set to the ground hit under the seed.
                             FamilyInstance New_FamilyInstance = Revit_Doc.Create.NewFamilyInstance(FinalPlane.GetReference(), Orgin, new XYZ(-1, 0, 0), Selected_FamilySymbol);
 
-                            XYZ OldAngle = (New_FamilyInstance.Location as LocationPoint).Point;
+                            XYZ NewLocationPoint = (New_FamilyInstance.Location as LocationPoint).Point;
 
                             Parameter ParaOffest = New_FamilyInstance.LookupParameter("偏移");
 
@@ -222,16 +222,16 @@ namespace PridaLor
                             FamilyInstance New_FamilyInstance1 = FinalInstance[FinalInstance.Count - 1];
 
 
-                            XYZ NextOne  = (Previous.Location as LocationPoint).Point;
+                            XYZ PreviousPoint  = (Previous.Location as LocationPoint).Point;
 
                             XYZ MyOne = (New_FamilyInstance1.Location as LocationPoint).Point;
 
                             // CuouPlaneZOffset is the Z difference between the previous and new
                             // instance per foot of spacing; the new instance is moved along its own
                             // X axis by CarryLenth, that Z difference itself (zero spacing included).
-                            double CuouPlaneZOffset = (NextOne.Z - MyOne.Z) / (OffestDistance);
+                            double CuouPlaneZOffset = (PreviousPoint.Z - MyOne.Z) / (OffestDistance);
 
-                            double CarryLenth = NextOne.Z - MyOne.Z;
+                            double CarryLenth = PreviousPoint.Z - MyOne.Z;
 
                             Transaction MoveTran = new Transaction(Revit_Doc, "MoveInstance");
 
