@@ -185,7 +185,7 @@ namespace PridaLor
 
             try
             {
-                ElementId id = ((Autodesk.Revit.DB.Element)materials1).Id;
+                ElementId id = materials1.Id;
                 builder.AddFace(new TessellatedFace(vertices, id));
             }
             catch (Exception ex)
@@ -201,7 +201,7 @@ namespace PridaLor
             builder1.OpenConnectedFaceSet(true);
             try
             {
-                ElementId id = ((Autodesk.Revit.DB.Element)materials1).Id;
+                ElementId id = materials1.Id;
                 builder1.AddFace(new TessellatedFace(vertices1, id));
             }
             catch (Exception ex)
