@@ -54,8 +54,7 @@ namespace PridaLor
             // Builds a '_'-separated key that is later split by index. Segment 2 is parsed as
             // panel width in mm and segment 3 as panel height in mm. The last segment carries the
             // row and column counts.
-            string name1 = mySettingWindow.PvDistance.ToString() + mySettingWindow.PvDistance_Ver.ToString() + "_光伏板_" + mySettingWindow.SydeTiaBanFianlStyle + mySettingWindow.SydeTiaBanCont;
-            string name = name1;
+            string name = mySettingWindow.PvDistance.ToString() + mySettingWindow.PvDistance_Ver.ToString() + "_光伏板_" + mySettingWindow.SydeTiaBanFianlStyle + mySettingWindow.SydeTiaBanCont;
             string[] arrSingleLine = name.Split('_');
             arrSingleLine = name.Split('_');
             string pvContext = arrSingleLine[arrSingleLine.Length - 1];//个数
