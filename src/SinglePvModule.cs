@@ -58,7 +58,7 @@ namespace PridaLor
             string[] arrSingleLine = name.Split('_');
             arrSingleLine = name.Split('_');
             string pvContext = arrSingleLine[arrSingleLine.Length - 1];//个数
-            int nnn = Convert.ToInt32(mySettingWindow.TextBox_SydeTiaBanCount.Text);
+            int sydeTiaBanCount = Convert.ToInt32(mySettingWindow.TextBox_SydeTiaBanCount.Text);
             double length = name.Length;
             // The column count is the last segment from its second character on. For "410" that
             // gives 10.
@@ -76,10 +76,10 @@ namespace PridaLor
             double pvHight = (Convert.ToDouble(name.Split('_')[3]) * length2 + 25 * (length2 - 1));//高度mm
             double pvHight_ft = UnitUtils.Convert(pvHight, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);
             double pvDistanceFtHor = UnitUtils.Convert(HorDistance, DisplayUnitType.DUT_MILLIMETERS, DisplayUnitType.DUT_DECIMAL_FEET);//水平间距ft
-            double elvation_ft = 1.65;
+            double elvation_m = 1.65;
             // The 1.65 m mounting height becomes about 5.413 ft. The ground probes add it to every
             // hit.
-            pvModuleElvation = UnitUtils.Convert(elvation_ft, DisplayUnitType.DUT_METERS, DisplayUnitType.DUT_DECIMAL_FEET);
+            pvModuleElvation = UnitUtils.Convert(elvation_m, DisplayUnitType.DUT_METERS, DisplayUnitType.DUT_DECIMAL_FEET);
             UIDocument mUidoc = commandData.Application.ActiveUIDocument;
             Selection selection = mUidoc.Selection;
             // The picked point sets only the array's lower-left XY. Its Z is replaced by the
@@ -217,7 +217,7 @@ namespace PridaLor
             {
                 // This stores the width_height key in feet, for example "33.55_6.5".
                 ds.LookupParameter("安装").Set(MoudleName);
-                IList<GeometryObject> aaa = new List<GeometryObject>();
+                IList<GeometryObject> geometryObjects = new List<GeometryObject>();
                 ds.Name = "光伏方阵_" + name;
                 transaction.Commit();
             }
