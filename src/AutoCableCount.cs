@@ -58,8 +58,8 @@ namespace PridaLor
                         foreach (FamilyInstance instance in ComponentList)
                         {
                             //根据名称分支
-                            string ss = instance.Symbol.Name.Split('_')[1].Substring(0, 2);
-                            if (ss == Num)
+                            string nameCode = instance.Symbol.Name.Split('_')[1].Substring(0, 2);
+                            if (nameCode == Num)
                             {
                                 OneTypeList.Add(instance);
                             }
@@ -93,10 +93,10 @@ namespace PridaLor
                             {
                                 FamilyInstance instance = OneTypeList[z];
                                 string strName = instance.Symbol.Name.Split('_')[1];
-                                string strCode = instance.LookupParameter("最大电缆长度").AsString();
+                                string strLength = instance.LookupParameter("最大电缆长度").AsString();
                                 // Adds a 7% allowance; for example, 100 becomes 107.00. An empty
                                 // or non-numeric value throws.
-                                double intLength = Math.Round(Convert.ToDouble(strCode) * 1.07, 2); // 调整长度并四舍五入到两位小数
+                                double cableLength = Math.Round(Convert.ToDouble(strLength) * 1.07, 2); // 调整长度并四舍五入到两位小数
 
                                 // 写入数据到 A 列和 B 列
                                 int rowNum = z + 2 +0;
@@ -104,7 +104,7 @@ namespace PridaLor
                                 // every pass with the same value.
                                 worksheet.Cells[row + 2, 1].Value = strName.Substring(0, 2) + "阵列";
                                 worksheet.Cells[row + z + 3, 1].Value = strName;
-                                worksheet.Cells[row + z + 3, 2].Value = intLength;
+                                worksheet.Cells[row + z + 3, 2].Value = cableLength;
                             }
                         }
                     }
