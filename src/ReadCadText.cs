@@ -68,7 +68,7 @@ namespace PridaLor
         private static void OrderFamilyInstancesByX(List<FamilyInstance> tempFamilyInstance)
         {
 
-            FamilyInstance tempWall = null;
+            FamilyInstance tempInstance = null;
 
             // Bubble sort. Each pass pushes the largest remaining X to the end, and Count passes
             // are enough. An empty or one-item list is left unchanged.
@@ -92,11 +92,11 @@ namespace PridaLor
                     // order.
                     if (tempStartPoint1.Point.X > tempStartPoint2.Point.X)
                     {
-                        tempWall = tempFamilyInstance[j + 1];
+                        tempInstance = tempFamilyInstance[j + 1];
 
                         tempFamilyInstance[j + 1] = tempFamilyInstance[j];
 
-                        tempFamilyInstance[j] = tempWall;
+                        tempFamilyInstance[j] = tempInstance;
                     }
 
                 }
