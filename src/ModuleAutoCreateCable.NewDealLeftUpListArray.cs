@@ -502,15 +502,15 @@ namespace PridaLor
                         // point's Y line, then along it to the collection point. For example, a
                         // last point of (50, 20) with the collection point at (10, 5) adds (50, 5)
                         // and then (10, 5). Both branches below add the same two points.
-                        XYZ LastPoint = Pointlist2[Pointlist2.Count - 1];
+                        XYZ endPoint = Pointlist2[Pointlist2.Count - 1];
 
 
 
-                        if (MPVSLocation.Y > LastPoint.Y)//创上面最近的母线
+                        if (MPVSLocation.Y > endPoint.Y)//创上面最近的母线
                         {
-                            if (Math.Abs(LastPoint.X - MPVSLocation.X) > Math.Abs(LastPoint.Y - MPVSLocation.Y))
+                            if (Math.Abs(endPoint.X - MPVSLocation.X) > Math.Abs(endPoint.Y - MPVSLocation.Y))
                             {
-                                XYZ NewZuiZhong2 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
+                                XYZ NewZuiZhong2 = new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z);
 
 
                                 Pointlist2.Add(NewZuiZhong2);
@@ -520,23 +520,23 @@ namespace PridaLor
                             }
                             else
                             {
-                                XYZ NewZuiZhong3 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
+                                XYZ NewZuiZhong3 = new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z);
                                 Pointlist2.Add(NewZuiZhong3);
                                 Pointlist2.Add(MPVSLocation);
                             }
                         }
                         else
                         {
-                            if (Math.Abs(LastPoint.X - MPVSLocation.X) > Math.Abs(LastPoint.Y - MPVSLocation.Y))
+                            if (Math.Abs(endPoint.X - MPVSLocation.X) > Math.Abs(endPoint.Y - MPVSLocation.Y))
                             {
-                                XYZ NewZuiZhong2 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
+                                XYZ NewZuiZhong2 = new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z);
 
                                 Pointlist2.Add(NewZuiZhong2);
                                 Pointlist2.Add(MPVSLocation);
                             }
                             else
                             {
-                                XYZ NewZuiZhong3 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
+                                XYZ NewZuiZhong3 = new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z);
                                 Pointlist2.Add(NewZuiZhong3);
                                 Pointlist2.Add(MPVSLocation);
                             }
@@ -895,18 +895,18 @@ namespace PridaLor
 
                         // Closing legs as above: go along Y to the collection point's line, then
                         // to the collection point. Both branches add the same points.
-                        XYZ LastPoint = Pointlist3[Pointlist3.Count - 1];
+                        XYZ endPoint = Pointlist3[Pointlist3.Count - 1];
 
-                        if (Math.Abs(LastPoint.X - MPVSLocation.X) > Math.Abs(LastPoint.Y - MPVSLocation.Y))
+                        if (Math.Abs(endPoint.X - MPVSLocation.X) > Math.Abs(endPoint.Y - MPVSLocation.Y))
                         {
-                            XYZ NewZuiZhong2 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
+                            XYZ NewZuiZhong2 = new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z);
 
                             Pointlist3.Add(NewZuiZhong2);
                             Pointlist3.Add(MPVSLocation);
                         }
                         else
                         {
-                            XYZ NewZuiZhong3 = new XYZ(LastPoint.X, MPVSLocation.Y, LastPoint.Z);
+                            XYZ NewZuiZhong3 = new XYZ(endPoint.X, MPVSLocation.Y, endPoint.Z);
                             Pointlist3.Add(NewZuiZhong3);
                             Pointlist3.Add(MPVSLocation);
                         }
